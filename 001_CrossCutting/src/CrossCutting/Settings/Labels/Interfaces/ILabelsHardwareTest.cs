@@ -1,0 +1,7 @@
+namespace CrossCutting.Settings.Labels.Interfaces;
+
+public interface ILabelsHardwareTest
+{
+    string HardwareTest { get; }
+    string Reset { get; }
+}

@@ -1,0 +1,9 @@
+namespace CrossCutting.Settings.Labels.Portuguese;
+
+using CrossCutting.Settings.Labels.Interfaces;
+
+public class LabelsWinnerPortuguese : ILabelsWinner
+{
+    public string Vitory => "Vitória";
+    public string Winner => "VENCEDOR";
+}

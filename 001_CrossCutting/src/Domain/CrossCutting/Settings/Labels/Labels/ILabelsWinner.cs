@@ -1,0 +1,7 @@
+namespace CrossCutting.Settings.Labels.Interfaces;
+
+public interface ILabelsWinner
+{
+    string Vitory { get; }
+    string Winner { get; }
+}

@@ -1,0 +1,8 @@
+namespace Domain.Enums;
+
+public enum AthleteWinnerEnum
+{
+    None,
+    Blue,
+    Red
+}

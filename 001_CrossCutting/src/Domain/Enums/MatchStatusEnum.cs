@@ -1,0 +1,12 @@
+namespace Domain.Enums;
+
+public enum MatchStatusEnum
+{
+    NotInitialized,
+    RestTime,
+    Paused,
+    Running,
+    KyeShiTime,
+    Finished,
+    ReadyToStart
+}
