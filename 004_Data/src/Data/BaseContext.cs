@@ -259,6 +259,7 @@ namespace Data
         protected override void OnModelCreating(ModelBuilder modelBuilder)
         {
             modelBuilder.Entity<GlobalRulesModel>(new GlobalRulesModelMap().Configure);
+            modelBuilder.Entity<MatchConfiguration>(new MatchConfigurationMap().Configure);
             modelBuilder.Entity<Fight>(new FightMap().Configure);
             modelBuilder.Entity<MatchLog>(new MatchLogMap().Configure);
         }
