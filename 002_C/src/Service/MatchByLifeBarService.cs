@@ -123,7 +123,7 @@ namespace Service
 
         public override void DeclareBlueWin()
         {
-            AddMatchLog(LogHistoryEnum.SystemDeclearRoundWinner, null, null, AthleteWinnerEnum.Blue);
+            AddMatchLog(LogHistoryEnum.MatchWinner, null, null, AthleteWinnerEnum.Blue);
             SetWinner(AthleteWinnerEnum.Blue);
 
             _timer.Stop();
@@ -132,7 +132,7 @@ namespace Service
 
         public override void DeclareRedWin()
         {
-            AddMatchLog(LogHistoryEnum.SystemDeclearRoundWinner, null, null, AthleteWinnerEnum.Red);
+            AddMatchLog(LogHistoryEnum.MatchWinner, null, null, AthleteWinnerEnum.Red);
             SetWinner(AthleteWinnerEnum.Red);
 
             _timer.Stop();

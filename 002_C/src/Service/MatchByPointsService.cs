@@ -19,7 +19,7 @@ namespace Service
             VerifyEndRound();
 
 
-            if (_currentMatch.MatchStatus != MatchStatusEnum.Finalizada)
+            if (_currentMatch.MatchStatus != MatchStatusEnum.Finished)
             {
                 if(_currentMatch.CurrentRound == _currentMatch.MatchConfiguration.Rounds)
                 {
@@ -32,7 +32,7 @@ namespace Service
                     _currentMatch.RedGamJeom = 0;
                     _currentMatch.OnPropertyChanged(nameof(_currentMatch.TotalBluePoints));
                     _currentMatch.OnPropertyChanged(nameof(_currentMatch.TotalRedPoints));
-                    _currentMatch.OnPropertyChanged(nameof(_currentMatch.GoldenPoint));
+                    _currentMatch.OnPropertyChanged(nameof(_currentMatch.IsGoldenRound));
                 }
                 
                 RestTime();
@@ -116,10 +116,10 @@ namespace Service
                 AthleteWinnerEnum? winner = null;
 
                 // Verificar 4 pontos
-                var bluePoints4 = _currentMatch.BlueHits.Count(x => x == HitEnum.Pt4);
-                var bluePoints4Tech = _currentMatch.BlueHits.Count(x => x == HitEnum.Pt4TH);
-                var redPoints4 = _currentMatch.RedHits.Count(x => x == HitEnum.Pt4);
-                var redPoints4Tech = _currentMatch.RedHits.Count(x => x == HitEnum.Pt4TH);
+                var bluePoints4 = _currentMatch.BlueHits.Count(x => x == HitEnum.BodyTech);
+                var bluePoints4Tech = _currentMatch.BlueHits.Count(x => x == HitEnum.HeadTech);
+                var redPoints4 = _currentMatch.RedHits.Count(x => x == HitEnum.BodyTech);
+                var redPoints4Tech = _currentMatch.RedHits.Count(x => x == HitEnum.HeadTech);
 
                 // Considerar técnicas de 4 e 6 pontos
                 var blueTotalPoints4 = bluePoints4 * (GlobalRules.GetInstance().BodyPoints + GlobalRules.GetInstance().BodyTechPoints) + bluePoints4Tech * (GlobalRules.GetInstance().HeadPoints + GlobalRules.GetInstance().HeadTechPoints);
@@ -131,8 +131,8 @@ namespace Service
                 }
 
                 // Verificar 5 pontos
-                var bluePoints5 = _currentMatch.BlueHits.Count(x => x == HitEnum.Pt5);
-                var redPoints5 = _currentMatch.RedHits.Count(x => x == HitEnum.Pt5);
+                var bluePoints5 = _currentMatch.BlueHits.Count(x => x == HitEnum.Head);
+                var redPoints5 = _currentMatch.RedHits.Count(x => x == HitEnum.Head);
 
                 if (!winner.HasValue && bluePoints5 != redPoints5)
                 {
@@ -140,8 +140,8 @@ namespace Service
                 }
 
                 // Verificar 3 pontos
-                var bluePoints3 = _currentMatch.BlueHits.Count(x => x == HitEnum.Pt3);
-                var redPoints3 = _currentMatch.RedHits.Count(x => x == HitEnum.Pt3);
+                var bluePoints3 = _currentMatch.BlueHits.Count(x => x == HitEnum.Body);
+                var redPoints3 = _currentMatch.RedHits.Count(x => x == HitEnum.Body);
 
                 if (!winner.HasValue && bluePoints3 != redPoints3)
                 {
@@ -149,8 +149,8 @@ namespace Service
                 }
 
                 // Verificar 2 pontos
-                var bluePoints2 = _currentMatch.BlueHits.Count(x => x == HitEnum.Pt2);
-                var redPoints2 = _currentMatch.RedHits.Count(x => x == HitEnum.Pt2);
+                var bluePoints2 = _currentMatch.BlueHits.Count(x => x == HitEnum.Punch);
+                var redPoints2 = _currentMatch.RedHits.Count(x => x == HitEnum.Punch);
 
                 if (!winner.HasValue && bluePoints2 != redPoints2)
                 {
@@ -164,8 +164,8 @@ namespace Service
                 }
 
                 // Verificar 1 ponto
-                var bluePoints1 = _currentMatch.BlueHits.Count(x => x == HitEnum.Pt1);
-                var redPoints1 = _currentMatch.RedHits.Count(x => x == HitEnum.Pt1);
+                var bluePoints1 = _currentMatch.BlueHits.Count(x => x == HitEnum.Hit);
+                var redPoints1 = _currentMatch.RedHits.Count(x => x == HitEnum.Hit);
 
                 if (!winner.HasValue && bluePoints1 != redPoints1)
                 {
@@ -213,25 +213,25 @@ namespace Service
 
         public override void DeclareBlueWin()
         {
-            AddMatchLog(LogHistoryEnum.SystemDeclearRoundHits, null, null, AthleteWinnerEnum.Blue);
+            AddMatchLog(LogHistoryEnum.RoundWinner, null, null, AthleteWinnerEnum.Blue);
             _currentMatch.BlueRoundsWinList.Add(_currentMatch.CurrentRound);
-            AddMatchLog(LogHistoryEnum.SystemDeclearRoundWinner, null, null, AthleteWinnerEnum.Blue);
+            AddMatchLog(LogHistoryEnum.MatchWinner, null, null, AthleteWinnerEnum.Blue);
             SetWinner(AthleteWinnerEnum.Blue);
             
             _timer.Stop();
-            _currentMatch.OnPropertyChanged(nameof(_currentMatch.Status));
+            _currentMatch.OnPropertyChanged("Status");
             _currentMatch.OnPropertyChanged(nameof(_currentMatch.BlueRoundsWin));
         }
 
         public override void DeclareRedWin()
         {
-            AddMatchLog(LogHistoryEnum.SystemDeclearRoundHits, null, null, AthleteWinnerEnum.Red);
+            AddMatchLog(LogHistoryEnum.RoundWinner, null, null, AthleteWinnerEnum.Red);
             _currentMatch.RedRoundsWinList.Add(_currentMatch.CurrentRound);
-            AddMatchLog(LogHistoryEnum.SystemDeclearRoundWinner, null, null, AthleteWinnerEnum.Red);
+            AddMatchLog(LogHistoryEnum.MatchWinner, null, null, AthleteWinnerEnum.Red);
             SetWinner(AthleteWinnerEnum.Red);
 
             _timer.Stop();
-            _currentMatch.OnPropertyChanged(nameof(_currentMatch.Status));
+            _currentMatch.OnPropertyChanged("Status");
             _currentMatch.OnPropertyChanged(nameof(_currentMatch.RedRoundsWin));
         }
         #endregion

@@ -17,10 +17,10 @@ namespace Service
             if (_currentMatch.TotalBluePoints != _currentMatch.TotalRedPoints)
                 winner = _currentMatch.TotalBluePoints > _currentMatch.TotalRedPoints ? AthleteWinnerEnum.Blue : AthleteWinnerEnum.Red;
 
-            var bluePoints4 = _currentMatch.BlueHits.Count(x => x == HitEnum.Pt4);
-            var bluePoints4Tech = _currentMatch.BlueHits.Count(x => x == HitEnum.Pt4TH);
-            var redPoints4 = _currentMatch.RedHits.Count(x => x == HitEnum.Pt4);
-            var redPoints4Tech = _currentMatch.RedHits.Count(x => x == HitEnum.Pt4TH);
+            var bluePoints4 = _currentMatch.BlueHits.Count(x => x == HitEnum.BodyTech);
+            var bluePoints4Tech = _currentMatch.BlueHits.Count(x => x == HitEnum.HeadTech);
+            var redPoints4 = _currentMatch.RedHits.Count(x => x == HitEnum.BodyTech);
+            var redPoints4Tech = _currentMatch.RedHits.Count(x => x == HitEnum.HeadTech);
 
             // Somar técnicas de 4 e 6 pontos
             var blueTotalPoints4 = bluePoints4 + bluePoints4Tech;
@@ -31,24 +31,24 @@ namespace Service
                 winner = blueTotalPoints4 > redTotalPoints4 ? AthleteWinnerEnum.Blue : AthleteWinnerEnum.Red;
             }
 
-            var bluePoints5 = _currentMatch.BlueHits.Where(x => x == HitEnum.Pt5).Count();
-            var redPoints5 = _currentMatch.RedHits.Where(x => x == HitEnum.Pt5).Count();
+            var bluePoints5 = _currentMatch.BlueHits.Where(x => x == HitEnum.Head).Count();
+            var redPoints5 = _currentMatch.RedHits.Where(x => x == HitEnum.Head).Count();
 
             if (!winner.HasValue && bluePoints5 != redPoints5)
             {
                 winner = bluePoints5 > redPoints5 ? AthleteWinnerEnum.Blue : AthleteWinnerEnum.Red;
             }
 
-            var bluePoints3 = _currentMatch.BlueHits.Where(x => x == HitEnum.Pt3).Count();
-            var redPoints3 = _currentMatch.RedHits.Where(x => x == HitEnum.Pt3).Count();
+            var bluePoints3 = _currentMatch.BlueHits.Where(x => x == HitEnum.Body).Count();
+            var redPoints3 = _currentMatch.RedHits.Where(x => x == HitEnum.Body).Count();
 
             if (!winner.HasValue && bluePoints3 != redPoints3)
             {
                 winner = bluePoints3 > redPoints3 ? AthleteWinnerEnum.Blue : AthleteWinnerEnum.Red;
             }
 
-            var bluePoints2 = _currentMatch.BlueHits.Where(x => x == HitEnum.Pt2).Count();
-            var redPoints2 = _currentMatch.RedHits.Where(x => x == HitEnum.Pt2).Count();
+            var bluePoints2 = _currentMatch.BlueHits.Where(x => x == HitEnum.Punch).Count();
+            var redPoints2 = _currentMatch.RedHits.Where(x => x == HitEnum.Punch).Count();
 
             if (!winner.HasValue && bluePoints2 != redPoints2)
             {
@@ -58,8 +58,8 @@ namespace Service
             if (!winner.HasValue && _currentMatch.BlueGamJeom != _currentMatch.RedGamJeom)
                 winner = _currentMatch.BlueGamJeom > _currentMatch.RedGamJeom ? AthleteWinnerEnum.Red : AthleteWinnerEnum.Blue;
 
-            var bluePoints1 = _currentMatch.BlueHits.Where(x => x == HitEnum.Pt1).Count();
-            var redPoints1 = _currentMatch.RedHits.Where(x => x == HitEnum.Pt1).Count();
+            var bluePoints1 = _currentMatch.BlueHits.Where(x => x == HitEnum.Hit).Count();
+            var redPoints1 = _currentMatch.RedHits.Where(x => x == HitEnum.Hit).Count();
 
             if (!winner.HasValue && bluePoints1 != redPoints1)
             {
@@ -122,14 +122,14 @@ namespace Service
 
         public override void DeclareBlueWin()
         {
-            AddMatchLog(LogHistoryEnum.SystemDeclearRoundHits, null, null, AthleteWinnerEnum.Blue);
+            AddMatchLog(LogHistoryEnum.RoundWinner, null, null, AthleteWinnerEnum.Blue);
             _currentMatch.BlueRoundsWinList.Add(_currentMatch.CurrentRound);
 
             int roundsToWin = (_currentMatch.MatchConfiguration.Rounds / 2) + 1;
 
             if (_currentMatch.BlueRoundsWin >= roundsToWin)
             {
-                AddMatchLog(LogHistoryEnum.SystemDeclearRoundWinner, null, null, AthleteWinnerEnum.Blue);
+                AddMatchLog(LogHistoryEnum.MatchWinner, null, null, AthleteWinnerEnum.Blue);
                 SetWinner(AthleteWinnerEnum.Blue);
                 _timer.Stop();
             }
@@ -138,20 +138,20 @@ namespace Service
                 RestTime();
             }
 
-            _currentMatch.OnPropertyChanged(nameof(_currentMatch.Status));
+            _currentMatch.OnPropertyChanged("Status");
             _currentMatch.OnPropertyChanged(nameof(_currentMatch.BlueRoundsWin));
         }
 
         public override void DeclareRedWin()
         {
-            AddMatchLog(LogHistoryEnum.SystemDeclearRoundHits, null, null, AthleteWinnerEnum.Red);
+            AddMatchLog(LogHistoryEnum.RoundWinner, null, null, AthleteWinnerEnum.Red);
             _currentMatch.RedRoundsWinList.Add(_currentMatch.CurrentRound);
 
             int roundsToWin = (_currentMatch.MatchConfiguration.Rounds / 2) + 1;
 
             if (_currentMatch.RedRoundsWin >= roundsToWin)
             {
-                AddMatchLog(LogHistoryEnum.SystemDeclearRoundWinner, null, null, AthleteWinnerEnum.Red);
+                AddMatchLog(LogHistoryEnum.MatchWinner, null, null, AthleteWinnerEnum.Red);
                 SetWinner(AthleteWinnerEnum.Red);
                 _timer.Stop();
             }
@@ -160,7 +160,7 @@ namespace Service
                 RestTime();
             }
 
-            _currentMatch.OnPropertyChanged(nameof(_currentMatch.Status));
+            _currentMatch.OnPropertyChanged("Status");
             _currentMatch.OnPropertyChanged(nameof(_currentMatch.RedRoundsWin));
         }
         #endregion

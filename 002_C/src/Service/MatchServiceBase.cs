@@ -16,7 +16,7 @@ namespace Service
 {
     public abstract class MatchServiceBase : IObserver,IDisposable
     {
-        private static readonly DeviceEnum[] JudgeDevices = { DeviceEnum.Head1, DeviceEnum.Head2, DeviceEnum.Body1, DeviceEnum.Body2 };
+        private static readonly DeviceEnum[] JudgeDevices = { DeviceEnum.Judge1, DeviceEnum.Judge2, DeviceEnum.Judge3 };
         private const string PROPERTY_CURRENT_ROUND_TIME_STRING = "CurrentRoundTimeString";
         private const string PROPERTY_STATUS = "Status";
         private const string PROPERTY_TOTAL_BLUE_POINTS = "TotalBluePoints";
@@ -134,7 +134,7 @@ namespace Service
                         if (!_currentMatch.IsFinished)
                         {
                             EndRound();
-                            if (_currentMatch.MatchStatus != MatchStatusEnum.EncerradaPartida)
+                            if (_currentMatch.MatchStatus != MatchStatusEnum.Finished)
                                 RestTime();
                         }
                     }
@@ -171,7 +171,7 @@ namespace Service
                         _targetKyeShiTime = TimeSpan.Zero;
                         _currentMatch.CurrentKyeShiTime = new DateTime(0).AddTicks(_targetKyeShiTime.Ticks);
                         _currentMatch.OnPropertyChanged("CurrentKyeShiTimeString");
-                        _currentMatch.MatchStatus = MatchStatusEnum.Pausada;
+                        _currentMatch.MatchStatus = MatchStatusEnum.Paused;
                         _timer.Stop();
                         _currentMatch.OnPropertyChanged(PROPERTY_STATUS);
                     }
@@ -195,12 +195,12 @@ namespace Service
             {
                 PlayBoong?.Invoke();
                 _currentMatch.IsReady = false;
-                _currentMatch.MatchStatus = MatchStatusEnum.EmAndamento;
+                _currentMatch.MatchStatus = MatchStatusEnum.Running;
                 _targetTime = _currentMatch.CurrentTime.TimeOfDay;
                 _lastTickTime = DateTime.Now;
                 _currentMatch.OnPropertyChanged(PROPERTY_STATUS);
                 _timer.Start();
-                AddMatchLog(LogHistoryEnum.RoundIniciado);
+                AddMatchLog(LogHistoryEnum.RoundStarted);
             }
         }
         public void HardwareTestOn()
@@ -219,11 +219,11 @@ namespace Service
             _currentMatch.CurrentTime = GetTime(_currentMatch.MatchConfiguration.RestTime);
             _targetRestTime = _currentMatch.CurrentTime.TimeOfDay;
             _lastTickTime = DateTime.Now;
-            _currentMatch.MatchStatus = MatchStatusEnum.Descanco;
+            _currentMatch.MatchStatus = MatchStatusEnum.RestTime;
             _currentMatch.OnPropertyChanged(PROPERTY_CURRENT_ROUND_TIME_STRING);
             _currentMatch.OnPropertyChanged(PROPERTY_STATUS);
             _timer.Start();
-            AddMatchLog(LogHistoryEnum.DescansoIniciado);
+            AddMatchLog(LogHistoryEnum.MatchRestTime);
         }
         public void KyeShiTime()
         {
@@ -232,11 +232,11 @@ namespace Service
                 _currentMatch.CurrentKyeShiTime = GetTime(_currentMatch.MatchConfiguration.KyeShiTime);
                 _targetKyeShiTime = _currentMatch.CurrentKyeShiTime.TimeOfDay;
                 _lastTickTime = DateTime.Now;
-                _currentMatch.MatchStatus = MatchStatusEnum.KyeShi;
+                _currentMatch.MatchStatus = MatchStatusEnum.KyeShiTime;
                 _currentMatch.OnPropertyChanged(PROPERTY_STATUS);
                 _currentMatch.OnPropertyChanged("CurrentKyeShiTimeString");
                 _timer.Start();
-                AddMatchLog(LogHistoryEnum.KyeShiIniciado);
+                AddMatchLog(LogHistoryEnum.RoundKyeShiTime);
             }
         }
         public void Timeout()
@@ -278,7 +278,7 @@ namespace Service
             _currentMatch.CurrentRound += 1;
             _currentMatch.CurrentTime = GetTime(_currentMatch.MatchConfiguration.RoundTime);
             _targetTime = _currentMatch.CurrentTime.TimeOfDay;
-            _currentMatch.MatchStatus = MatchStatusEnum.Round;
+            _currentMatch.MatchStatus = MatchStatusEnum.ReadyToStart;
             _timer.Stop();
             _currentMatch.OnPropertyChanged(PROPERTY_CURRENT_ROUND_TIME_STRING);
             _currentMatch.OnPropertyChanged("CurrentRound");
@@ -290,17 +290,17 @@ namespace Service
             {
                 if (_currentMatch.IsPaused)
                 {
-                    _currentMatch.MatchStatus = MatchStatusEnum.EmAndamento;
+                    _currentMatch.MatchStatus = MatchStatusEnum.Running;
                     _targetTime = _currentMatch.CurrentTime.TimeOfDay;
                     _lastTickTime = DateTime.Now;
                     _timer.Start();
-                    AddMatchLog(LogHistoryEnum.PausaResumed);   
+                    AddMatchLog(LogHistoryEnum.RoundRunning);   
                 }
                 else
                 {
-                    _currentMatch.MatchStatus = MatchStatusEnum.Pausada;
+                    _currentMatch.MatchStatus = MatchStatusEnum.Paused;
                     _timer.Stop();
-                    AddMatchLog(LogHistoryEnum.PausaIniciada);
+                    AddMatchLog(LogHistoryEnum.RoundPaused);
                 }
             }
             _currentMatch.OnPropertyChanged(PROPERTY_STATUS);
@@ -346,18 +346,18 @@ namespace Service
             bool hasBodyPoint = AddBluePoint(GlobalRules.GetInstance().HeadPoints);
             if(hasBodyPoint)
                 PlayHitHead?.Invoke();
-            AddMatchLog(hardware ? LogHistoryEnum.TIPO_2_CHUTE_CABECA : LogHistoryEnum.Pontos, HitEnum.CHUTE_CABECA, winner: AthleteWinnerEnum.Blue);
+            AddMatchLog(hardware ? LogHistoryEnum.Hardware : LogHistoryEnum.AddScoreboard, HitEnum.Head, winner: AthleteWinnerEnum.Blue);
             if (hasBodyPoint)
-                _currentMatch.BlueHits.Add(HitEnum.CHUTE_CABECA);
+                _currentMatch.BlueHits.Add(HitEnum.Head);
             VerifyEndRound();
             _currentMatch.OnPropertyChanged(PROPERTY_TOTAL_BLUE_POINTS);
         }
         public void AddBlueHeadTechPoint(bool judge = true)
         {
             bool hasBodyTechPoint = AddBluePoint(GlobalRules.GetInstance().HeadTechPoints);
-            AddMatchLog(judge ? LogHistoryEnum.TIPO_4_TECNICO : LogHistoryEnum.Pontos, HitEnum.CHUTE_CABECA_TECNICO,winner: AthleteWinnerEnum.Blue);
+            AddMatchLog(judge ? LogHistoryEnum.Joystick : LogHistoryEnum.AddScoreboard, HitEnum.HeadTech,winner: AthleteWinnerEnum.Blue);
             if (hasBodyTechPoint)
-                _currentMatch.BlueHits.Add(HitEnum.CHUTE_CABECA_TECNICO);
+                _currentMatch.BlueHits.Add(HitEnum.HeadTech);
             VerifyEndRound();
             _currentMatch.OnPropertyChanged(PROPERTY_TOTAL_BLUE_POINTS);
         }
@@ -396,72 +396,72 @@ namespace Service
             bool hasBodyPoint = AddBluePoint(GlobalRules.GetInstance().BodyPoints);
             if (hasBodyPoint)
                 PlayHitBody?.Invoke();
-            AddMatchLog(hardware ? LogHistoryEnum.TIPO_2_CHUTE_CABECA : LogHistoryEnum.Pontos, HitEnum.CHUTE_CORPO, winner: AthleteWinnerEnum.Blue);
+            AddMatchLog(hardware ? LogHistoryEnum.Hardware : LogHistoryEnum.AddScoreboard, HitEnum.Body, winner: AthleteWinnerEnum.Blue);
             if (hasBodyPoint)
-                _currentMatch.BlueHits.Add(HitEnum.CHUTE_CORPO);
+                _currentMatch.BlueHits.Add(HitEnum.Body);
             VerifyEndRound();
             _currentMatch.OnPropertyChanged(PROPERTY_TOTAL_BLUE_POINTS);
         }
         public void AddBlueHit()
         {
             if (!_currentMatch.IsRunning) return;
-            _currentMatch.BlueHits.Add(HitEnum.SOCO);
+            _currentMatch.BlueHits.Add(HitEnum.Hit);
             _currentMatch.OnPropertyChanged(PROPERTY_TOTAL_BLUE_POINTS);
-            AddMatchLog(LogHistoryEnum.TIPO_4_TECNICO, HitEnum.SOCO, DeviceEnum.BodyBlue, AthleteWinnerEnum.Blue);
+            AddMatchLog(LogHistoryEnum.Joystick, HitEnum.Hit, DeviceEnum.BlueBody, AthleteWinnerEnum.Blue);
             VerifyEndRound();
         }
         public void AddBlueBodyTechPoint(bool judge = true)
         {
             bool hasBodyTechPoint = AddBluePoint(GlobalRules.GetInstance().BodyTechPoints);
-            AddMatchLog(judge ? LogHistoryEnum.TIPO_4_TECNICO : LogHistoryEnum.Pontos, HitEnum.CHUTE_CORPO_TECNICO, winner: AthleteWinnerEnum.Blue);
+            AddMatchLog(judge ? LogHistoryEnum.Joystick : LogHistoryEnum.AddScoreboard, HitEnum.BodyTech, winner: AthleteWinnerEnum.Blue);
             if (hasBodyTechPoint)
-                _currentMatch.BlueHits.Add(HitEnum.CHUTE_CORPO_TECNICO);
+                _currentMatch.BlueHits.Add(HitEnum.BodyTech);
             _currentMatch.OnPropertyChanged(PROPERTY_TOTAL_BLUE_POINTS);
         }
         public void AddBluePunchPoint(bool judge = true)
         {
             bool hasBodyTechPoint = AddBluePoint(GlobalRules.GetInstance().PunchPoints);
-            AddMatchLog(judge ? LogHistoryEnum.TIPO_4_TECNICO : LogHistoryEnum.Pontos, HitEnum.SOCO_LIMPO, winner: AthleteWinnerEnum.Blue);
+            AddMatchLog(judge ? LogHistoryEnum.Joystick : LogHistoryEnum.AddScoreboard, HitEnum.Punch, winner: AthleteWinnerEnum.Blue);
             if (hasBodyTechPoint)
             {
                 PlayHitBody?.Invoke();
-                _currentMatch.BlueHits.Add(HitEnum.SOCO_LIMPO);
+                _currentMatch.BlueHits.Add(HitEnum.Punch);
             }
             _currentMatch.OnPropertyChanged(PROPERTY_TOTAL_BLUE_POINTS);
         }
         public void RemoveBlueHeadPoint()
         {
-            _currentMatch.BlueHits.Remove(HitEnum.CHUTE_CABECA);
-            AddMatchLog(LogHistoryEnum.CUT, HitEnum.CHUTE_CABECA,winner: AthleteWinnerEnum.Blue);
+            _currentMatch.BlueHits.Remove(HitEnum.Head);
+            AddMatchLog(LogHistoryEnum.RemoveScoreboard, HitEnum.Head,winner: AthleteWinnerEnum.Blue);
             RemoveBluePoint(GlobalRules.GetInstance().HeadPoints);
             VerifyEndRound();
         }
         public void RemoveBlueHeadTechPoint()
         {
-            _currentMatch.BlueHits.Remove(HitEnum.CHUTE_CABECA_TECNICO);
+            _currentMatch.BlueHits.Remove(HitEnum.HeadTech);
             RemoveBluePoint(GlobalRules.GetInstance().HeadTechPoints);
-            AddMatchLog(LogHistoryEnum.CUT, HitEnum.CHUTE_CABECA_TECNICO, winner: AthleteWinnerEnum.Blue);
+            AddMatchLog(LogHistoryEnum.RemoveScoreboard, HitEnum.HeadTech, winner: AthleteWinnerEnum.Blue);
             VerifyEndRound();
         }
         public void RemoveBlueBodyPoint()
         {
-            _currentMatch.BlueHits.Remove(HitEnum.CHUTE_CORPO);
+            _currentMatch.BlueHits.Remove(HitEnum.Body);
             RemoveBluePoint(GlobalRules.GetInstance().BodyPoints);
-            AddMatchLog(LogHistoryEnum.CUT, HitEnum.CHUTE_CORPO, winner: AthleteWinnerEnum.Blue);
+            AddMatchLog(LogHistoryEnum.RemoveScoreboard, HitEnum.Body, winner: AthleteWinnerEnum.Blue);
             VerifyEndRound();
         }
         public void RemoveBlueBodyTechPoint()
         {
-            _currentMatch.BlueHits.Remove(HitEnum.CHUTE_CORPO_TECNICO);
+            _currentMatch.BlueHits.Remove(HitEnum.BodyTech);
             RemoveBluePoint(GlobalRules.GetInstance().BodyTechPoints);
-            AddMatchLog(LogHistoryEnum.CUT, HitEnum.CHUTE_CORPO_TECNICO, winner: AthleteWinnerEnum.Blue);
+            AddMatchLog(LogHistoryEnum.RemoveScoreboard, HitEnum.BodyTech, winner: AthleteWinnerEnum.Blue);
             VerifyEndRound();
         }
         public void RemoveBluePunchPoint()
         {
-            _currentMatch.BlueHits.Remove(HitEnum.SOCO_LIMPO);
+            _currentMatch.BlueHits.Remove(HitEnum.Punch);
             RemoveBluePoint(GlobalRules.GetInstance().PunchPoints);
-            AddMatchLog(LogHistoryEnum.CUT, HitEnum.SOCO_LIMPO, winner: AthleteWinnerEnum.Blue);
+            AddMatchLog(LogHistoryEnum.RemoveScoreboard, HitEnum.Punch, winner: AthleteWinnerEnum.Blue);
             VerifyEndRound();
         }
         public void AddRedHeadPoint(bool hardware = true)
@@ -499,18 +499,18 @@ namespace Service
             bool hasBodyPoint = AddRedPoint(GlobalRules.GetInstance().HeadPoints);
             if (hasBodyPoint)
                 PlayHitHead?.Invoke();
-            AddMatchLog(hardware ? LogHistoryEnum.TIPO_2_CHUTE_CABECA : LogHistoryEnum.Pontos, HitEnum.CHUTE_CABECA, winner: AthleteWinnerEnum.Red);
+            AddMatchLog(hardware ? LogHistoryEnum.Hardware : LogHistoryEnum.AddScoreboard, HitEnum.Head, winner: AthleteWinnerEnum.Red);
             if (hasBodyPoint)
-                _currentMatch.RedHits.Add(HitEnum.CHUTE_CABECA);
+                _currentMatch.RedHits.Add(HitEnum.Head);
             VerifyEndRound();
             _currentMatch.OnPropertyChanged(PROPERTY_TOTAL_RED_POINTS);
         }
         public void AddRedHeadTechPoint(bool judge = true)
         {
             bool hasBodyTechPoint = AddRedPoint(GlobalRules.GetInstance().HeadTechPoints);
-            AddMatchLog(judge ? LogHistoryEnum.TIPO_4_TECNICO : LogHistoryEnum.Pontos, HitEnum.CHUTE_CABECA_TECNICO, winner: AthleteWinnerEnum.Red);
+            AddMatchLog(judge ? LogHistoryEnum.Joystick : LogHistoryEnum.AddScoreboard, HitEnum.HeadTech, winner: AthleteWinnerEnum.Red);
             if (hasBodyTechPoint)
-                _currentMatch.RedHits.Add(HitEnum.CHUTE_CABECA_TECNICO);
+                _currentMatch.RedHits.Add(HitEnum.HeadTech);
             VerifyEndRound();
             _currentMatch.OnPropertyChanged(PROPERTY_TOTAL_RED_POINTS);
         }
@@ -549,26 +549,26 @@ namespace Service
             bool hasBodyPoint = AddRedPoint(GlobalRules.GetInstance().BodyPoints);
             if (hasBodyPoint)
                 PlayHitBody?.Invoke();
-            AddMatchLog(hardware ? LogHistoryEnum.TIPO_2_CHUTE_CABECA : LogHistoryEnum.Pontos, HitEnum.CHUTE_CORPO, winner: AthleteWinnerEnum.Red);
+            AddMatchLog(hardware ? LogHistoryEnum.Hardware : LogHistoryEnum.AddScoreboard, HitEnum.Body, winner: AthleteWinnerEnum.Red);
             if (hasBodyPoint)
-                _currentMatch.RedHits.Add(HitEnum.CHUTE_CORPO);
+                _currentMatch.RedHits.Add(HitEnum.Body);
             VerifyEndRound();
             _currentMatch.OnPropertyChanged(PROPERTY_TOTAL_RED_POINTS);
         }
         public void AddRedHit()
         {
             if (!_currentMatch.IsRunning) return;
-            _currentMatch.RedHits.Add(HitEnum.SOCO);
+            _currentMatch.RedHits.Add(HitEnum.Hit);
             _currentMatch.OnPropertyChanged(PROPERTY_TOTAL_RED_POINTS);
-            AddMatchLog(LogHistoryEnum.TIPO_4_TECNICO, HitEnum.SOCO, DeviceEnum.BodyRed, AthleteWinnerEnum.Red);
+            AddMatchLog(LogHistoryEnum.Joystick, HitEnum.Hit, DeviceEnum.RedBody, AthleteWinnerEnum.Red);
             VerifyEndRound();
         }
         public void AddRedBodyTechPoint(bool judge = true)
         {
             bool hasBodyTechPoint = AddRedPoint(GlobalRules.GetInstance().BodyTechPoints);
-            AddMatchLog(judge ? LogHistoryEnum.TIPO_4_TECNICO : LogHistoryEnum.Pontos, HitEnum.CHUTE_CORPO_TECNICO, winner: AthleteWinnerEnum.Red);
+            AddMatchLog(judge ? LogHistoryEnum.Joystick : LogHistoryEnum.AddScoreboard, HitEnum.BodyTech, winner: AthleteWinnerEnum.Red);
             if (hasBodyTechPoint)
-                _currentMatch.RedHits.Add(HitEnum.CHUTE_CORPO_TECNICO);
+                _currentMatch.RedHits.Add(HitEnum.BodyTech);
             VerifyEndRound();
             _currentMatch.OnPropertyChanged(PROPERTY_TOTAL_RED_POINTS);
         }
@@ -576,47 +576,47 @@ namespace Service
         public void AddRedPunchPoint(bool judge = true)
         {
             bool hasBodyTechPoint = AddRedPoint(GlobalRules.GetInstance().PunchPoints);
-            AddMatchLog(judge ? LogHistoryEnum.TIPO_4_TECNICO : LogHistoryEnum.Pontos, HitEnum.SOCO_LIMPO, winner: AthleteWinnerEnum.Red);
+            AddMatchLog(judge ? LogHistoryEnum.Joystick : LogHistoryEnum.AddScoreboard, HitEnum.Punch, winner: AthleteWinnerEnum.Red);
             if (hasBodyTechPoint)
             {
                 PlayHitBody?.Invoke();
-                _currentMatch.RedHits.Add(HitEnum.SOCO_LIMPO);
+                _currentMatch.RedHits.Add(HitEnum.Punch);
             }
             VerifyEndRound();
         }
         public void RemoveRedHeadPoint()
         {
-            _currentMatch.RedHits.Remove(HitEnum.CHUTE_CABECA);
+            _currentMatch.RedHits.Remove(HitEnum.Head);
             RemoveRedPoint(GlobalRules.GetInstance().HeadPoints);
-            AddMatchLog(LogHistoryEnum.CUT, HitEnum.CHUTE_CABECA, winner: AthleteWinnerEnum.Red);
+            AddMatchLog(LogHistoryEnum.RemoveScoreboard, HitEnum.Head, winner: AthleteWinnerEnum.Red);
             VerifyEndRound();
         }
         public void RemoveRedHeadTechPoint()
         {
-            _currentMatch.RedHits.Remove(HitEnum.CHUTE_CABECA_TECNICO);
+            _currentMatch.RedHits.Remove(HitEnum.HeadTech);
             RemoveRedPoint(GlobalRules.GetInstance().HeadTechPoints);
-            AddMatchLog(LogHistoryEnum.CUT, HitEnum.CHUTE_CABECA_TECNICO, winner: AthleteWinnerEnum.Red);
+            AddMatchLog(LogHistoryEnum.RemoveScoreboard, HitEnum.HeadTech, winner: AthleteWinnerEnum.Red);
             VerifyEndRound();
         }
         public void RemoveRedBodyPoint()
         {
-            _currentMatch.RedHits.Remove(HitEnum.CHUTE_CORPO);
+            _currentMatch.RedHits.Remove(HitEnum.Body);
             RemoveRedPoint(GlobalRules.GetInstance().BodyPoints);
-            AddMatchLog(LogHistoryEnum.CUT, HitEnum.CHUTE_CORPO, winner: AthleteWinnerEnum.Red);
+            AddMatchLog(LogHistoryEnum.RemoveScoreboard, HitEnum.Body, winner: AthleteWinnerEnum.Red);
             VerifyEndRound();
         }
         public void RemoveRedBodyTechPoint()
         {
-            _currentMatch.RedHits.Remove(HitEnum.CHUTE_CORPO_TECNICO);
+            _currentMatch.RedHits.Remove(HitEnum.BodyTech);
             RemoveRedPoint(GlobalRules.GetInstance().BodyTechPoints);
-            AddMatchLog(LogHistoryEnum.CUT, HitEnum.CHUTE_CORPO_TECNICO, winner: AthleteWinnerEnum.Red);
+            AddMatchLog(LogHistoryEnum.RemoveScoreboard, HitEnum.BodyTech, winner: AthleteWinnerEnum.Red);
             VerifyEndRound();
         }
         public void RemoveRedPunchPoint()
         {
-            _currentMatch.RedHits.Remove(HitEnum.SOCO_LIMPO);
+            _currentMatch.RedHits.Remove(HitEnum.Punch);
             RemoveRedPoint(GlobalRules.GetInstance().PunchPoints);
-            AddMatchLog(LogHistoryEnum.CUT, HitEnum.SOCO_LIMPO, winner: AthleteWinnerEnum.Red);
+            AddMatchLog(LogHistoryEnum.RemoveScoreboard, HitEnum.Punch, winner: AthleteWinnerEnum.Red);
             VerifyEndRound();
         }
 
@@ -688,7 +688,7 @@ namespace Service
 
             _currentMatch.OnPropertyChanged(nameof(_currentMatch.BlueGamJeom));
             _currentMatch.OnPropertyChanged(PROPERTY_TOTAL_RED_POINTS);
-            AddMatchLog(LogHistoryEnum.Pontos, HitEnum.Gamjeom, winner: AthleteWinnerEnum.Blue);
+            AddMatchLog(LogHistoryEnum.AddScoreboard, HitEnum.GamJeom, winner: AthleteWinnerEnum.Blue);
             VerifyEndRound();
         }
         public void RemoveBlueGamJeom()
@@ -707,7 +707,7 @@ namespace Service
             }
             _currentMatch.OnPropertyChanged(nameof(_currentMatch.BlueGamJeom));
             _currentMatch.OnPropertyChanged(PROPERTY_TOTAL_RED_POINTS);
-            AddMatchLog(LogHistoryEnum.CUT, HitEnum.Gamjeom, winner: AthleteWinnerEnum.Blue);
+            AddMatchLog(LogHistoryEnum.RemoveScoreboard, HitEnum.GamJeom, winner: AthleteWinnerEnum.Blue);
             VerifyEndRound();
         }
         public void AddRedGamJeom(int? pontos = null)
@@ -737,7 +737,7 @@ namespace Service
 
             _currentMatch.OnPropertyChanged(nameof(_currentMatch.RedGamJeom));
             _currentMatch.OnPropertyChanged(PROPERTY_TOTAL_BLUE_POINTS);
-            AddMatchLog(LogHistoryEnum.Pontos, HitEnum.Gamjeom, winner: AthleteWinnerEnum.Red);
+            AddMatchLog(LogHistoryEnum.AddScoreboard, HitEnum.GamJeom, winner: AthleteWinnerEnum.Red);
             VerifyEndRound();
         }
         public void RemoveRedGamJeom()
@@ -756,16 +756,16 @@ namespace Service
             }
             _currentMatch.OnPropertyChanged(nameof(_currentMatch.RedGamJeom));
             _currentMatch.OnPropertyChanged(PROPERTY_TOTAL_BLUE_POINTS);
-            AddMatchLog(LogHistoryEnum.CUT, HitEnum.Gamjeom, winner: AthleteWinnerEnum.Red);
+            AddMatchLog(LogHistoryEnum.RemoveScoreboard, HitEnum.GamJeom, winner: AthleteWinnerEnum.Red);
             VerifyEndRound();
         }
         public void SetWinner(AthleteWinnerEnum athleteWinner)
         {
             _currentMatch.AthleteWinner = athleteWinner;
-            _currentMatch.MatchStatus = MatchStatusEnum.EncerradaPartida;
+            _currentMatch.MatchStatus = MatchStatusEnum.Finished;
             _currentMatch.OnPropertyChanged(PROPERTY_STATUS);
             _currentMatch.OnPropertyChanged("IsFinished");
-            AddMatchLog(LogHistoryEnum.RoundConfirmado);
+            AddMatchLog(LogHistoryEnum.EndMatch);
             OnMatchFinished?.Invoke(_currentMatch);
         }
         public void AddBlueRound1(bool notify = true)
@@ -833,7 +833,7 @@ namespace Service
             if (RequestRoundWinner == null)
                 return null;
             _timer.Stop();
-            _currentMatch.MatchStatus = MatchStatusEnum.Pausada;
+            _currentMatch.MatchStatus = MatchStatusEnum.Paused;
             _currentMatch.OnPropertyChanged(PROPERTY_STATUS);
             return RequestRoundWinner.Invoke();
         }
@@ -845,7 +845,7 @@ namespace Service
                 {
                     _delayBlueKick = true;
                     _currentMatch.JudgeBlueKick.Add(deviceEnum);
-                    AddMatchLog(LogHistoryEnum.TIPO_4_TECNICO, HitEnum.CHUTE_CORPO_TECNICO, deviceEnum, athleteWinnerEnum);
+                    AddMatchLog(LogHistoryEnum.Joystick, HitEnum.BodyTech, deviceEnum, athleteWinnerEnum);
 
                     if (_currentMatch.JudgeBlueKick.Count >= GlobalRules.GetInstance().JudgesCountToConfirm)
                     {
@@ -871,7 +871,7 @@ namespace Service
                 else if (!_currentMatch.JudgeBlueKick.Contains(deviceEnum))
                 {
                     _currentMatch.JudgeBlueKick.Add(deviceEnum);
-                    AddMatchLog(LogHistoryEnum.TIPO_4_TECNICO, HitEnum.CHUTE_CORPO_TECNICO, deviceEnum, athleteWinnerEnum);
+                    AddMatchLog(LogHistoryEnum.Joystick, HitEnum.BodyTech, deviceEnum, athleteWinnerEnum);
                     _currentMatch.OnPropertyChanged(PROPERTY_JUDGE_BLUE_TECH);
 
                     if (_currentMatch.JudgeBlueKick.Count >= GlobalRules.GetInstance().JudgesCountToConfirm)
@@ -914,7 +914,7 @@ namespace Service
                 {
                     _delayRedKick = true;
                     _currentMatch.JudgeRedKick.Add(deviceEnum);
-                    AddMatchLog(LogHistoryEnum.TIPO_4_TECNICO, HitEnum.CHUTE_CORPO_TECNICO, deviceEnum, AthleteWinnerEnum.Red);
+                    AddMatchLog(LogHistoryEnum.Joystick, HitEnum.BodyTech, deviceEnum, AthleteWinnerEnum.Red);
 
                     if (_currentMatch.JudgeRedKick.Count >= GlobalRules.GetInstance().JudgesCountToConfirm)
                     {
@@ -941,7 +941,7 @@ namespace Service
                 else if (!_currentMatch.JudgeRedKick.Contains(deviceEnum))
                 {
                     _currentMatch.JudgeRedKick.Add(deviceEnum);
-                    AddMatchLog(LogHistoryEnum.TIPO_4_TECNICO, HitEnum.CHUTE_CORPO_TECNICO, deviceEnum, AthleteWinnerEnum.Red);
+                    AddMatchLog(LogHistoryEnum.Joystick, HitEnum.BodyTech, deviceEnum, AthleteWinnerEnum.Red);
                     _currentMatch.OnPropertyChanged(PROPERTY_JUDGE_RED_TECH);
 
                     if (_currentMatch.JudgeRedKick.Count >= GlobalRules.GetInstance().JudgesCountToConfirm)
@@ -987,7 +987,7 @@ namespace Service
                 {
                     _delayBluePunch = true;
                     _currentMatch.JudgeBluePunch.Add(deviceEnum);
-                    AddMatchLog(LogHistoryEnum.TIPO_4_TECNICO, HitEnum.SOCO_LIMPO, deviceEnum, athleteWinnerEnum);
+                    AddMatchLog(LogHistoryEnum.Joystick, HitEnum.Punch, deviceEnum, athleteWinnerEnum);
 
                     if (_currentMatch.JudgeBluePunch.Count >= GlobalRules.GetInstance().JudgesCountToConfirm)
                     {
@@ -1014,7 +1014,7 @@ namespace Service
                 else if (!_currentMatch.JudgeBluePunch.Contains(deviceEnum))
                 {
                     _currentMatch.JudgeBluePunch.Add(deviceEnum);
-                    AddMatchLog(LogHistoryEnum.TIPO_4_TECNICO, HitEnum.SOCO_LIMPO, deviceEnum, athleteWinnerEnum);
+                    AddMatchLog(LogHistoryEnum.Joystick, HitEnum.Punch, deviceEnum, athleteWinnerEnum);
                     _currentMatch.OnPropertyChanged(PROPERTY_JUDGE_BLUE_PUNCH);
 
                     if (_currentMatch.JudgeBluePunch.Count >= GlobalRules.GetInstance().JudgesCountToConfirm)
@@ -1044,7 +1044,7 @@ namespace Service
                 {
                     _delayRedPunch = true;
                     _currentMatch.JudgeRedPunch.Add(deviceEnum);
-                    AddMatchLog(LogHistoryEnum.TIPO_4_TECNICO, HitEnum.SOCO_LIMPO, deviceEnum, athleteWinnerEnum);
+                    AddMatchLog(LogHistoryEnum.Joystick, HitEnum.Punch, deviceEnum, athleteWinnerEnum);
 
                     if (_currentMatch.JudgeRedPunch.Count >= GlobalRules.GetInstance().JudgesCountToConfirm)
                     {
@@ -1071,7 +1071,7 @@ namespace Service
                 else if (!_currentMatch.JudgeRedPunch.Contains(deviceEnum))
                 {
                     _currentMatch.JudgeRedPunch.Add(deviceEnum);
-                    AddMatchLog(LogHistoryEnum.TIPO_4_TECNICO, HitEnum.SOCO_LIMPO, deviceEnum, athleteWinnerEnum);
+                    AddMatchLog(LogHistoryEnum.Joystick, HitEnum.Punch, deviceEnum, athleteWinnerEnum);
                     _currentMatch.OnPropertyChanged(PROPERTY_JUDGE_RED_PUNCH);
 
                     if (_currentMatch.JudgeRedPunch.Count >= GlobalRules.GetInstance().JudgesCountToConfirm)
@@ -1104,7 +1104,7 @@ namespace Service
                 {
                     _delayBluePoint = true;
                     _currentMatch.JudgeBlueBody.Add(deviceEnum);
-                    AddMatchLog(LogHistoryEnum.TIPO_4_TECNICO, HitEnum.CHUTE_CORPO, deviceEnum, athleteWinnerEnum);
+                    AddMatchLog(LogHistoryEnum.Joystick, HitEnum.Body, deviceEnum, athleteWinnerEnum);
                     Task.Delay(delayTimeJoystick, _cts.Token).ContinueWith(task =>
                     {
                         if (_cts.Token.IsCancellationRequested)
@@ -1122,7 +1122,7 @@ namespace Service
                 else if (!_currentMatch.JudgeBlueBody.Contains(deviceEnum))
                 {
                     _currentMatch.JudgeBlueBody.Add(deviceEnum);
-                    AddMatchLog(LogHistoryEnum.TIPO_4_TECNICO, HitEnum.CHUTE_CORPO, deviceEnum, athleteWinnerEnum);
+                    AddMatchLog(LogHistoryEnum.Joystick, HitEnum.Body, deviceEnum, athleteWinnerEnum);
                     _currentMatch.OnPropertyChanged(PROPERTY_JUDGE_BLUE_BODY);
                     if (_currentMatch.JudgeBlueBody.Count == GlobalRules.GetInstance().JudgesCountToConfirm)
                     {
@@ -1147,7 +1147,7 @@ namespace Service
                 {
                     _delayRedPoint = true;
                     _currentMatch.JudgeRedBody.Add(deviceEnum);
-                    AddMatchLog(LogHistoryEnum.TIPO_4_TECNICO, HitEnum.CHUTE_CORPO, deviceEnum, athleteWinnerEnum);
+                    AddMatchLog(LogHistoryEnum.Joystick, HitEnum.Body, deviceEnum, athleteWinnerEnum);
                     Task.Delay(delayTimeJoystick, _cts.Token).ContinueWith(task =>
                     {
                         if (_cts.Token.IsCancellationRequested)
@@ -1165,7 +1165,7 @@ namespace Service
                 else if (!_currentMatch.JudgeRedBody.Contains(deviceEnum))
                 {
                     _currentMatch.JudgeRedBody.Add(deviceEnum);
-                    AddMatchLog(LogHistoryEnum.TIPO_4_TECNICO, HitEnum.CHUTE_CORPO, deviceEnum, athleteWinnerEnum);
+                    AddMatchLog(LogHistoryEnum.Joystick, HitEnum.Body, deviceEnum, athleteWinnerEnum);
                     _currentMatch.OnPropertyChanged(PROPERTY_JUDGE_RED_BODY);
                     if (_currentMatch.JudgeRedBody.Count == GlobalRules.GetInstance().JudgesCountToConfirm)
                     {
@@ -1193,7 +1193,7 @@ namespace Service
                 {
                     _delayBluePoint = true;
                     _currentMatch.JudgeBlueHead.Add(deviceEnum);
-                    AddMatchLog(LogHistoryEnum.TIPO_4_TECNICO, HitEnum.CHUTE_CABECA, deviceEnum, athleteWinnerEnum);
+                    AddMatchLog(LogHistoryEnum.Joystick, HitEnum.Head, deviceEnum, athleteWinnerEnum);
                     Task.Delay(delayTimeJoystick, _cts.Token).ContinueWith(task =>
                     {
                         if (_cts.Token.IsCancellationRequested)
@@ -1211,7 +1211,7 @@ namespace Service
                 else if (!_currentMatch.JudgeBlueHead.Contains(deviceEnum))
                 {
                     _currentMatch.JudgeBlueHead.Add(deviceEnum);
-                    AddMatchLog(LogHistoryEnum.TIPO_4_TECNICO, HitEnum.CHUTE_CABECA, deviceEnum, athleteWinnerEnum);
+                    AddMatchLog(LogHistoryEnum.Joystick, HitEnum.Head, deviceEnum, athleteWinnerEnum);
                     _currentMatch.OnPropertyChanged(PROPERTY_JUDGE_BLUE_HEAD);
                     if (_currentMatch.JudgeBlueHead.Count == GlobalRules.GetInstance().JudgesCountToConfirm)
                     {
@@ -1236,7 +1236,7 @@ namespace Service
                 {
                     _delayRedPoint = true;
                     _currentMatch.JudgeRedHead.Add(deviceEnum);
-                    AddMatchLog(LogHistoryEnum.TIPO_4_TECNICO, HitEnum.CHUTE_CABECA, deviceEnum, athleteWinnerEnum);
+                    AddMatchLog(LogHistoryEnum.Joystick, HitEnum.Head, deviceEnum, athleteWinnerEnum);
                     Task.Delay(delayTimeJoystick, _cts.Token).ContinueWith(task =>
                     {
                         if (_cts.Token.IsCancellationRequested)
@@ -1254,7 +1254,7 @@ namespace Service
                 else if (!_currentMatch.JudgeRedHead.Contains(deviceEnum))
                 {
                     _currentMatch.JudgeRedHead.Add(deviceEnum);
-                    AddMatchLog(LogHistoryEnum.TIPO_4_TECNICO, HitEnum.CHUTE_CABECA, deviceEnum, athleteWinnerEnum);
+                    AddMatchLog(LogHistoryEnum.Joystick, HitEnum.Head, deviceEnum, athleteWinnerEnum);
                     _currentMatch.OnPropertyChanged(PROPERTY_JUDGE_RED_HEAD);
                     if (_currentMatch.JudgeRedHead.Count == GlobalRules.GetInstance().JudgesCountToConfirm)
                     {
@@ -1333,7 +1333,7 @@ namespace Service
                 {
                     switch (frameRecept.Device)
                     {
-                        case DeviceEnum.BodyBlue:
+                        case DeviceEnum.BlueBody:
                             _currentMatch.BlueHit = frameRecept.Value;
                             _currentMatch.OnPropertyChanged("BlueHit");
                             if (frameRecept.Value > _currentMatch.MatchConfiguration.BodyLevel)
@@ -1345,7 +1345,7 @@ namespace Service
                                 AddBlueHit();
                             }
                             break;
-                        case DeviceEnum.BodyRed:
+                        case DeviceEnum.RedBody:
                             _currentMatch.RedHit = frameRecept.Value;
                             _currentMatch.OnPropertyChanged("RedHit");
                             if (frameRecept.Value > _currentMatch.MatchConfiguration.BodyLevel)
@@ -1357,7 +1357,7 @@ namespace Service
                                 AddRedHit();
                             }
                             break;
-                        case DeviceEnum.HeadBlue:
+                        case DeviceEnum.BlueHead:
                             _currentMatch.BlueHit = frameRecept.Value;
                             _currentMatch.OnPropertyChanged("BlueHit");
                             if (frameRecept.Value > _currentMatch.MatchConfiguration.HeadLevel)
@@ -1365,7 +1365,7 @@ namespace Service
                                 AddBlueHeadPoint(true);
                             }
                             break;
-                        case DeviceEnum.HeadRed:
+                        case DeviceEnum.RedHead:
                             _currentMatch.RedHit = frameRecept.Value;
                             _currentMatch.OnPropertyChanged("RedHit");
                             if (frameRecept.Value > _currentMatch.MatchConfiguration.HeadLevel)
@@ -1378,7 +1378,7 @@ namespace Service
             }));
         }
 
-        protected void AddMatchLog(LogHistoryEnum logHistory, HitEnum? hit = null, DeviceEnum? device = null, AthleteWinnerEnum? athlete = null)
+        protected void AddMatchLog(LogHistoryEnum logHistory, HitEnum? hit = null, DeviceEnum? device = null, AthleteWinnerEnum? winner = null)
         {
             MatchLog matchLog = new()
             {
@@ -1388,7 +1388,7 @@ namespace Service
                 Round = _currentMatch.CurrentRound,
                 RoundTime = _currentMatch.CurrentTime,
                 History = logHistory,
-                Athlete = athlete,
+                Athlete = winner,
                 TotalBluePoints = _currentMatch.TotalBluePoints,
                 TotalRedPoints = _currentMatch.TotalRedPoints,
                 PointsAdded = 0

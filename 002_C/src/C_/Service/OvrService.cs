@@ -151,7 +151,7 @@ namespace Service
 
         private void OnMatchPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName != nameof(CurrentMatch.Status)) return;
+            if (e.PropertyName != "Status") return;
             if (_currentMatch == null || Cliente == null) return;
             if (!GlobalRules.GetInstance().OvrHabilitado) return;
 
@@ -167,10 +167,10 @@ namespace Service
                     IniciarTimerTM();
                     break;
 
-                case MatchStatusEnum.Ready:
-                case MatchStatusEnum.Break:
-                case MatchStatusEnum.Finalized:
-                case MatchStatusEnum.WaitingSecondAthlete:
+                case MatchStatusEnum.ReadyToStart:
+                case MatchStatusEnum.RestTime:
+                case MatchStatusEnum.Finished:
+                case MatchStatusEnum.NotInitialized:
                     PararTimerTM();
                     break;
             }
@@ -188,15 +188,15 @@ namespace Service
 
             switch (log.History)
             {
-                case LogHistoryEnum.PointToChung
-                    or LogHistoryEnum.PointToHong
-                    or LogHistoryEnum.PointToEmpate:
+                case LogHistoryEnum.Hardware
+                    or LogHistoryEnum.Joystick
+                    or LogHistoryEnum.AddScoreboard:
                     {
                         if (log.Hit == null || log.Athlete == null) return;
 
                         if (log.Hit == HitEnum.GamJeom)
                         {
-                            string idGj = log.Athlete == AthleteWinnerEnum.AthleteBlue ? "B" : "R";
+                            string idGj = log.Athlete == AthleteWinnerEnum.Blue ? "B" : "R";
                             int gjAtual = idGj == "B" ? _currentMatch.BlueGamJeom : _currentMatch.RedGamJeom;
                             _ = Cliente.EnviarGJ(log.Round, idGj, gjAtual, log.TotalBluePoints, log.TotalRedPoints, tempoRound);
                             break;
@@ -209,11 +209,11 @@ namespace Service
                         break;
                     }
 
-                case LogHistoryEnum.WinnerByKo:
+                case LogHistoryEnum.MatchWinner:
                     {
                         if (log.Athlete == null) break;
                         PararTimerTM();
-                        string ganhadorId = log.Athlete == AthleteWinnerEnum.AthleteBlue ? "B" : "R";
+                        string ganhadorId = log.Athlete == AthleteWinnerEnum.Blue ? "B" : "R";
                         _ = Cliente.FinalizarLuta(log.Round, ganhadorId);
                         break;
                     }
@@ -224,18 +224,18 @@ namespace Service
         // Técnicas OVR: L=cabeça, P=tronco, M=tronco com técnica, F=soco
         private static (string atleta, int pontos, string tecnica) MapearHit(HitEnum hit, AthleteWinnerEnum atleta)
         {
-            string id = atleta == AthleteWinnerEnum.AthleteBlue ? "B" : "R";
+            string id = atleta == AthleteWinnerEnum.Blue ? "B" : "R";
             var regras = GlobalRules.GetInstance();
 
             switch (hit)
             {
-                case HitEnum.HeadMatch:
+                case HitEnum.Head:
                     return (id, regras.HeadPoints, "L");
                 case HitEnum.HeadTech:
                     return (id, regras.HeadTechPoints, "L");
-                case HitEnum.TrunkMatch:
+                case HitEnum.Body:
                     return (id, regras.BodyPoints, "P");
-                case HitEnum.TrunkTech:
+                case HitEnum.BodyTech:
                     return (id, regras.BodyTechPoints, "M");
                 case HitEnum.Punch:
                     return (id, regras.PunchPoints, "F");
