@@ -24,6 +24,8 @@ public class SerialConnectionTests
     public async Task FramesOfEnabledSensorsReachTheObserversAfterTheHandshake()
     {
         const int porta = 37;
+        File.Delete($"COM{porta}");
+        File.Delete($"COM{porta}.receptor");
         using Process socat = Process.Start("socat", $"pty,raw,echo=0,link=COM{porta} pty,raw,echo=0,link=COM{porta}.receptor");
         try
         {
