@@ -31,10 +31,10 @@ namespace Application.View
             ConfiguraLabels();
             _originalMatch = currentMatch;
             CurrentMatch = (CurrentMatch)currentMatch.Clone();
-            CurrentMatch.MatchStatus = MatchStatusEnum.PAUSED;
+            CurrentMatch.MatchStatus = MatchStatusEnum.Paused;
             MatchFactory matchFactory = new(CurrentMatch);
             _matchService = matchFactory.CreateMatch(true);
-            _formScore = new FrmScore(CurrentMatch, keyBoard: false, canChangeSize: true);
+            _formScore = new FrmScore(CurrentMatch, secondScreen: false, isScoreboard: true);
             panelScore.Child = _formScore;
 
             txtRoundTimeMinutes.Text = CurrentMatch.CurrentTime.Minute.ToString("00");
@@ -61,7 +61,7 @@ namespace Application.View
         }
         public void ConfiguraLabels()
         {
-            CrossCutting.Settings.Labels.Interfaces.ILabelsScoreboard labels = Language.GetInstance(GlobalRules.GetInstance()
+            CrossCutting.Settings.Labels.Interfaces.ILabelsScoreboard labels = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance()
                 .Language).GetLabelsScoreboard;
             
             bttnRound1Blue.Content = labels.Blue;

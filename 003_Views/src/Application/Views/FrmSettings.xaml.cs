@@ -673,7 +673,7 @@ namespace Application.Views
             {
                 HitEnum.Punch => labels.ButtonPunch,
                 HitEnum.Body => labels.ButtonBody,
-                HitEnum.Tech => labels.ButtonTech,
+                HitEnum.BodyTech => labels.ButtonTech,
                 _ => botao.HitEnum.ToString()
             };
             string atleta = botao.AthleteWinnerEnum == AthleteWinnerEnum.Red ? labels.AthleteRed : labels.AthleteBlue;

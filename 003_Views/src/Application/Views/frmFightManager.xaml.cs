@@ -14,6 +14,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Button = System.Windows.Controls.Button;
 
 namespace Application.Views;
 

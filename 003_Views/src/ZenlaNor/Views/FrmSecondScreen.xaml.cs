@@ -1,10 +1,9 @@
-using Application.Controller;
-using Application.Controller.Interfaces;
-using Application.View.Interfaces;
 using CrossCutting.Settings;
 using Domain.Entities;
 using Domain.Enums;
 using Service;
+using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using CM = Domain.Entities.CurrentMatch;
@@ -25,7 +24,7 @@ namespace Application.View
             InitializeComponent();
             _currentMatch = currentMatch;
             _matchService = matchService;
-            _formScore = new FrmScore(currentMatch, isSecondScreen: true);
+            _formScore = new FrmScore(currentMatch, secondScreen: true);
             panelScore.Child = _formScore;
 
             // Configurar la ventana en el segundo monitor cuando se cargue
@@ -126,20 +125,20 @@ namespace Application.View
             if (GlobalRules.GetInstance().OldVersion)
             {
                 //Dispositivo 5
-                if (e.Key == Key.D1) { _matchService.DevicePressPunch(DeviceEnum.Device5, AthleteWinnerEnum.Blue); }
-                if (e.Key == Key.D2) { _matchService.DevicePressPunch(DeviceEnum.Device5, AthleteWinnerEnum.Red); }
-                if (e.Key == Key.D3) { _matchService.DevicePressBodyTech(DeviceEnum.Device5, AthleteWinnerEnum.Blue); }
-                if (e.Key == Key.D4) { _matchService.DevicePressBodyTech(DeviceEnum.Device5, AthleteWinnerEnum.Red); }
+                if (e.Key == Key.D1) { _matchService.DevicePressPunch(DeviceEnum.Judge1, AthleteWinnerEnum.Blue); }
+                if (e.Key == Key.D2) { _matchService.DevicePressPunch(DeviceEnum.Judge1, AthleteWinnerEnum.Red); }
+                if (e.Key == Key.D3) { _matchService.DevicePressBodyTech(DeviceEnum.Judge1, AthleteWinnerEnum.Blue); }
+                if (e.Key == Key.D4) { _matchService.DevicePressBodyTech(DeviceEnum.Judge1, AthleteWinnerEnum.Red); }
                 //Dispositivo 6
-                if (e.Key == Key.F1) { _matchService.DevicePressPunch(DeviceEnum.Device6, AthleteWinnerEnum.Blue); }
-                if (e.Key == Key.F2) { _matchService.DevicePressPunch(DeviceEnum.Device6, AthleteWinnerEnum.Red); }
-                if (e.Key == Key.F3) { _matchService.DevicePressBodyTech(DeviceEnum.Device6, AthleteWinnerEnum.Blue); }
-                if (e.Key == Key.F4) { _matchService.DevicePressBodyTech(DeviceEnum.Device6, AthleteWinnerEnum.Red); }
+                if (e.Key == Key.F1) { _matchService.DevicePressPunch(DeviceEnum.Judge2, AthleteWinnerEnum.Blue); }
+                if (e.Key == Key.F2) { _matchService.DevicePressPunch(DeviceEnum.Judge2, AthleteWinnerEnum.Red); }
+                if (e.Key == Key.F3) { _matchService.DevicePressBodyTech(DeviceEnum.Judge2, AthleteWinnerEnum.Blue); }
+                if (e.Key == Key.F4) { _matchService.DevicePressBodyTech(DeviceEnum.Judge2, AthleteWinnerEnum.Red); }
                 //Dispositivo 7
-                if (e.Key == Key.D5) { _matchService.DevicePressPunch(DeviceEnum.Device7, AthleteWinnerEnum.Blue); }
-                if (e.Key == Key.D6) { _matchService.DevicePressPunch(DeviceEnum.Device7, AthleteWinnerEnum.Red); }
-                if (e.Key == Key.D7) { _matchService.DevicePressBodyTech(DeviceEnum.Device7, AthleteWinnerEnum.Blue); }
-                if (e.Key == Key.D8) { _matchService.DevicePressBodyTech(DeviceEnum.Device7, AthleteWinnerEnum.Red); }
+                if (e.Key == Key.D5) { _matchService.DevicePressPunch(DeviceEnum.Judge3, AthleteWinnerEnum.Blue); }
+                if (e.Key == Key.D6) { _matchService.DevicePressPunch(DeviceEnum.Judge3, AthleteWinnerEnum.Red); }
+                if (e.Key == Key.D7) { _matchService.DevicePressBodyTech(DeviceEnum.Judge3, AthleteWinnerEnum.Blue); }
+                if (e.Key == Key.D8) { _matchService.DevicePressBodyTech(DeviceEnum.Judge3, AthleteWinnerEnum.Red); }
                 //
                 if (e.Key == Key.Q || e.Key == Key.F8) { _matchService.AddBlueBodyPoint(true); }
                 else if (e.Key == Key.W) { _matchService.AddBlueHeadPoint(true); }

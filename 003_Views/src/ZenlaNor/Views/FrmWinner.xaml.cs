@@ -19,7 +19,7 @@ namespace Application.View
 
         public void ConfiguraLabels()
         {
-            ILabelsWinner labels = Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsWinner;
+            ILabelsWinner labels = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsWinner;
             lblVictory.Text = labels.Vitory;
         }
 

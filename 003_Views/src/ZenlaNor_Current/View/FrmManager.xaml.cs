@@ -1,14 +1,12 @@
 using Application.Joysticks;
 using Application.Joysticks.Events;
 using Application.Patterns.Factory;
-using Application.Patterns.Strategy.Matches;
 using Application.Services;
 using Application.Views;
 using CrossCutting.Patterns.ObserverPattern;
 using CrossCutting.Settings;
 using CrossCutting.Settings.Labels.Interfaces;
 using Data;
-using Data.Seeds;
 using Domain.Entities;
 using Domain.Enums;
 using Domain.Settings;
@@ -76,9 +74,7 @@ namespace Application.View
             SerialConnection.GetInstance(3).Attach(this);
             SerialConnection.GetInstance(4).Attach(this);
 
-            _currentMatch = new()
-            {
-                MatchConfiguration = new()
+            _currentMatch = new(new()
                 {
                     DifferentialScore = GlobalRules.GetInstance().GeneralConfiguration.DifferentialScore,
                     MaxGamJeom = GlobalRules.GetInstance().GeneralConfiguration.MaxGamJeom,
@@ -88,7 +84,8 @@ namespace Application.View
                     RestTime = GlobalRules.GetInstance().GeneralConfiguration.RestTime,
                     GoldenRoundTime = GlobalRules.GetInstance().GeneralConfiguration.GoldenRoundTime,
                     VictoryCriteria = GlobalRules.GetInstance().GeneralConfiguration.VictoryCriteria,
-                },
+                })
+            {
                 IsConfigured = false,
             };
 
@@ -126,7 +123,7 @@ namespace Application.View
             {
                 // Verifica se há atualizações disponíveis ao iniciar o programa.
                 using var updateService = new UpdateService();
-                await updateService.CheckAndPromptForUpdateAsync(silent: true);
+                await updateService.CheckAndPromptForUpdateAsync(silencioso: true);
             };
         }
 
@@ -155,13 +152,13 @@ namespace Application.View
             {
                 switch (golpe)
                 {
-                    case HitEnum.PUNCH:
+                    case HitEnum.Punch:
                         this._matchService.DevicePressPunch(deviceEnum, atleta);
                         break;
-                    case HitEnum.BODY:
+                    case HitEnum.Body:
                         this._matchService.DevicePressBody(deviceEnum, atleta);
                         break;
-                    case HitEnum.BODY_TECH:
+                    case HitEnum.BodyTech:
                         this._matchService.DevicePressBodyTech(deviceEnum, atleta);
                         break;
                 }
@@ -177,12 +174,12 @@ namespace Application.View
         {
             if (_currentMatch!.IsRunning)
             {
-                bool blue = atleta == AthleteWinnerEnum.BLUE;
+                bool blue = atleta == AthleteWinnerEnum.Blue;
                 switch (golpe)
                 {
-                    case HitEnum.BODY_TECH:
+                    case HitEnum.BodyTech:
                         break;
-                    case HitEnum.BODY:
+                    case HitEnum.Body:
                         if (blue)
                         {
                             _matchService.AddBlueBodyPoint(true);
@@ -193,7 +190,7 @@ namespace Application.View
                         }
 
                         break;
-                    case HitEnum.HEAD:
+                    case HitEnum.Head:
                         if (blue)
                         {
                             _matchService.AddBlueHeadPoint(true);
@@ -204,7 +201,7 @@ namespace Application.View
                         }
 
                         break;
-                    case HitEnum.PUNCH:
+                    case HitEnum.Punch:
                         if (blue)
                         {
                             _matchService.AddBluePunchPoint(true);
@@ -215,7 +212,7 @@ namespace Application.View
                         }
 
                         break;
-                    case HitEnum.HIT:
+                    case HitEnum.Hit:
                         if (blue)
                         {
                             _matchService.AddBlueHit();
@@ -237,10 +234,10 @@ namespace Application.View
 
         private static DeviceEnum GetJudgeDevice(int instance) => instance switch
         {
-            1 => DeviceEnum.JUDGE_1,
-            2 => DeviceEnum.JUDGE_2,
-            3 => DeviceEnum.JUDGE_3,
-            _ => DeviceEnum.JUDGE_1
+            1 => DeviceEnum.Judge1,
+            2 => DeviceEnum.Judge2,
+            3 => DeviceEnum.Judge3,
+            _ => DeviceEnum.Judge1
         };
 
         private void LoadInitialConfig()
@@ -268,7 +265,7 @@ namespace Application.View
                         GoldenRoundTime = new DateTime().AddMinutes(1),
                         BodyLevel = 20,
                         HeadLevel = 1,
-                        VictoryCriteria = VictoryCriteriaEnum.WIN,
+                        VictoryCriteria = VictoryCriteriaEnum.Rounds,
                     },
                     HeadPoints = 3,
                     HeadTechPoints = 2,
@@ -489,98 +486,98 @@ namespace Application.View
             {
                 if (e.Key == Key.D1)
                 {
-                    this.AcionarGolpeJuiz(DeviceEnum.JUDGE_1, HitEnum.PUNCH, AthleteWinnerEnum.BLUE);
+                    this.AcionarGolpeJuiz(DeviceEnum.Judge1, HitEnum.Punch, AthleteWinnerEnum.Blue);
                 }
 
                 if (e.Key == Key.D2)
                 {
-                    this.AcionarGolpeJuiz(DeviceEnum.JUDGE_1, HitEnum.PUNCH, AthleteWinnerEnum.RED);
+                    this.AcionarGolpeJuiz(DeviceEnum.Judge1, HitEnum.Punch, AthleteWinnerEnum.Red);
                 }
 
                 if (e.Key == Key.D3)
                 {
-                    this.AcionarGolpeJuiz(DeviceEnum.JUDGE_1, HitEnum.BODY_TECH, AthleteWinnerEnum.BLUE);
+                    this.AcionarGolpeJuiz(DeviceEnum.Judge1, HitEnum.BodyTech, AthleteWinnerEnum.Blue);
                 }
 
                 if (e.Key == Key.D4)
                 {
-                    this.AcionarGolpeJuiz(DeviceEnum.JUDGE_1, HitEnum.BODY_TECH, AthleteWinnerEnum.RED);
+                    this.AcionarGolpeJuiz(DeviceEnum.Judge1, HitEnum.BodyTech, AthleteWinnerEnum.Red);
                 }
 
                 if (e.Key == Key.F1)
                 {
-                    this.AcionarGolpeJuiz(DeviceEnum.JUDGE_2, HitEnum.PUNCH, AthleteWinnerEnum.BLUE);
+                    this.AcionarGolpeJuiz(DeviceEnum.Judge2, HitEnum.Punch, AthleteWinnerEnum.Blue);
                 }
 
                 if (e.Key == Key.F2)
                 {
-                    this.AcionarGolpeJuiz(DeviceEnum.JUDGE_2, HitEnum.PUNCH, AthleteWinnerEnum.RED);
+                    this.AcionarGolpeJuiz(DeviceEnum.Judge2, HitEnum.Punch, AthleteWinnerEnum.Red);
                 }
 
                 if (e.Key == Key.F3)
                 {
-                    this.AcionarGolpeJuiz(DeviceEnum.JUDGE_2, HitEnum.BODY_TECH, AthleteWinnerEnum.BLUE);
+                    this.AcionarGolpeJuiz(DeviceEnum.Judge2, HitEnum.BodyTech, AthleteWinnerEnum.Blue);
                 }
 
                 if (e.Key == Key.F4)
                 {
-                    this.AcionarGolpeJuiz(DeviceEnum.JUDGE_2, HitEnum.BODY_TECH, AthleteWinnerEnum.RED);
+                    this.AcionarGolpeJuiz(DeviceEnum.Judge2, HitEnum.BodyTech, AthleteWinnerEnum.Red);
                 }
 
                 if (e.Key == Key.D5)
                 {
-                    this.AcionarGolpeJuiz(DeviceEnum.JUDGE_3, HitEnum.PUNCH, AthleteWinnerEnum.BLUE);
+                    this.AcionarGolpeJuiz(DeviceEnum.Judge3, HitEnum.Punch, AthleteWinnerEnum.Blue);
                 }
 
                 if (e.Key == Key.D6)
                 {
-                    this.AcionarGolpeJuiz(DeviceEnum.JUDGE_3, HitEnum.PUNCH, AthleteWinnerEnum.RED);
+                    this.AcionarGolpeJuiz(DeviceEnum.Judge3, HitEnum.Punch, AthleteWinnerEnum.Red);
                 }
 
                 if (e.Key == Key.D7)
                 {
-                    this.AcionarGolpeJuiz(DeviceEnum.JUDGE_3, HitEnum.BODY_TECH, AthleteWinnerEnum.BLUE);
+                    this.AcionarGolpeJuiz(DeviceEnum.Judge3, HitEnum.BodyTech, AthleteWinnerEnum.Blue);
                 }
 
                 if (e.Key == Key.D8)
                 {
-                    this.AcionarGolpeJuiz(DeviceEnum.JUDGE_3, HitEnum.BODY_TECH, AthleteWinnerEnum.RED);
+                    this.AcionarGolpeJuiz(DeviceEnum.Judge3, HitEnum.BodyTech, AthleteWinnerEnum.Red);
                 }
 
                 if (e.Key == Key.Q || e.Key == Key.F8)
                 {
-                    this.AcionarPontoOperador(AthleteWinnerEnum.BLUE, HitEnum.BODY);
+                    this.AcionarPontoOperador(AthleteWinnerEnum.Blue, HitEnum.Body);
                 }
                 else if (e.Key == Key.W)
                 {
-                    this.AcionarPontoOperador(AthleteWinnerEnum.BLUE, HitEnum.HEAD);
+                    this.AcionarPontoOperador(AthleteWinnerEnum.Blue, HitEnum.Head);
                 }
 
                 if (e.Key == Key.E || e.Key == Key.F12)
                 {
-                    this.AcionarPontoOperador(AthleteWinnerEnum.RED, HitEnum.BODY);
+                    this.AcionarPontoOperador(AthleteWinnerEnum.Red, HitEnum.Body);
                 }
                 else if (e.Key == Key.R)
                 {
-                    this.AcionarPontoOperador(AthleteWinnerEnum.RED, HitEnum.HEAD);
+                    this.AcionarPontoOperador(AthleteWinnerEnum.Red, HitEnum.Head);
                 }
 
                 if (e.Key == Key.I)
                 {
-                    this.AcionarPontoOperador(AthleteWinnerEnum.BLUE, HitEnum.PUNCH);
+                    this.AcionarPontoOperador(AthleteWinnerEnum.Blue, HitEnum.Punch);
                 }
                 else if (e.Key == Key.O)
                 {
-                    this.AcionarPontoOperador(AthleteWinnerEnum.RED, HitEnum.PUNCH);
+                    this.AcionarPontoOperador(AthleteWinnerEnum.Red, HitEnum.Punch);
                 }
 
                 if (e.Key == Key.T)
                 {
-                    this.AcionarPontoOperador(AthleteWinnerEnum.BLUE, HitEnum.HIT);
+                    this.AcionarPontoOperador(AthleteWinnerEnum.Blue, HitEnum.Hit);
                 }
                 else if (e.Key == Key.Y)
                 {
-                    this.AcionarPontoOperador(AthleteWinnerEnum.RED, HitEnum.HIT);
+                    this.AcionarPontoOperador(AthleteWinnerEnum.Red, HitEnum.Hit);
                 }
             }
         }
@@ -596,7 +593,7 @@ namespace Application.View
                 MatchFactory matchFactory = new MatchFactory(answer.CurrentMatch);
                 _currentMatch = answer.CurrentMatch;
                 _currentMatch.PropertyChanged += this._currentMatch_PropertyChanged;
-                _currentMatch.MatchStatus = MatchStatusEnum.READY;
+                _currentMatch.MatchStatus = MatchStatusEnum.ReadyToStart;
 
                 this._matchService = matchFactory.CreateMatch(false);
                 this._formScore.SetCurrentMatch(answer.CurrentMatch);
@@ -644,7 +641,7 @@ namespace Application.View
         private async void BttnBuscarAtualizacoes_Click(object sender, RoutedEventArgs e)
         {
             using var updateService = new UpdateService();
-            await updateService.CheckAndPromptForUpdateAsync(silent: false);
+            await updateService.CheckAndPromptForUpdateAsync(silencioso: false);
         }
 
         private void SetLogo()
@@ -932,16 +929,16 @@ namespace Application.View
         {
             switch (device)
             {
-                case DeviceEnum.BLUE_BODY_SENSOR:
+                case DeviceEnum.BlueBody:
                     this._blueBodyBattery = battery;
                     break;
-                case DeviceEnum.RED_BODY_SENSOR:
+                case DeviceEnum.RedBody:
                     this._redBodyBattery = battery;
                     break;
-                case DeviceEnum.BLUE_HEAD_SENSOR:
+                case DeviceEnum.BlueHead:
                     this._blueHeadBattery = battery;
                     break;
-                case DeviceEnum.RED_HEAD_SENSOR:
+                case DeviceEnum.RedHead:
                     this._redHeadBattery = battery;
                     break;
             }

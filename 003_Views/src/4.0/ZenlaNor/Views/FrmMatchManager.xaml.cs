@@ -129,7 +129,7 @@ namespace Application.Views
 
         public void ConfiguraLabels()
         {
-            ILabelsMatchManager labels = Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsMatchManager;
+            ILabelsMatchManager labels = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsMatchManager;
 
             lblRound.Text = labels.Rounds;
             lblRoundTime.Text = labels.RoundTime;
@@ -183,7 +183,7 @@ namespace Application.Views
 
         private void InitializeAthleteNames()
         {
-            ILabelsMatchManager labels = Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsMatchManager;
+            ILabelsMatchManager labels = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsMatchManager;
 
             if (string.IsNullOrEmpty(txtBlueName.Text))
             {
@@ -263,7 +263,7 @@ namespace Application.Views
                 RedLogoAcademia = _redLogoAcademia,
                 MatchNumber = !string.IsNullOrEmpty(txtMatchNumber.Text) ? txtMatchNumber.Text.PadLeft(3, '0') : "001",
                 FightId = GetOrCreateFightId(),
-                MatchStatus = MatchStatusEnum.open,
+                MatchStatus = MatchStatusEnum.NotInitialized,
             };
 
             try

@@ -311,7 +311,7 @@ public partial class FrmScore : UserControl, IObserver
 
     private int GetTotalPointsForRound(int round, bool forBlue, List<MatchLog> matchLogs)
     {
-        var log = matchLogs.LastOrDefault(m => m.Round == round && m.History == LogHistoryEnum.Score);
+        var log = matchLogs.LastOrDefault(m => m.Round == round && m.History == LogHistoryEnum.RoundWinner);
         if (log != null)
             return forBlue ? log.TotalBluePoints : log.TotalRedPoints;
 
@@ -819,9 +819,9 @@ public partial class FrmScore : UserControl, IObserver
 
         var indicatorSource = GetIndicatorImage(row.HitType, isBlue);
 
-        grid.Children.Add(CreateJudgeCellImage(row, DeviceEnum.JudgeOne, indicatorSource, 0));
-        grid.Children.Add(CreateJudgeCellImage(row, DeviceEnum.JudgeTwo, indicatorSource, 1));
-        grid.Children.Add(CreateJudgeCellImage(row, DeviceEnum.JudgeThree, indicatorSource, 2));
+        grid.Children.Add(CreateJudgeCellImage(row, DeviceEnum.Judge1, indicatorSource, 0));
+        grid.Children.Add(CreateJudgeCellImage(row, DeviceEnum.Judge2, indicatorSource, 1));
+        grid.Children.Add(CreateJudgeCellImage(row, DeviceEnum.Judge3, indicatorSource, 2));
         grid.Children.Add(CreatePointCellImage(row, indicatorSource, 3));
 
         return grid;
@@ -1069,9 +1069,9 @@ public partial class FrmScore : UserControl, IObserver
                 // Mapear juiz para número (1, 2 ou 3)
                 int judgeNumber = juiz switch
                 {
-                    DeviceEnum.JudgeOne => 1,
-                    DeviceEnum.JudgeTwo => 2,
-                    DeviceEnum.JudgeThree => 3,
+                    DeviceEnum.Judge1 => 1,
+                    DeviceEnum.Judge2 => 2,
+                    DeviceEnum.Judge3 => 3,
                     _ => 0
                 };
 
@@ -1087,7 +1087,7 @@ public partial class FrmScore : UserControl, IObserver
                     HitEnum.Punch => 1,   // Soco -> Botão 1
                     HitEnum.Body => 2,    // Corpo -> Botão 2
                     HitEnum.Head => 3,    // Cabeça -> Botão 3
-                    HitEnum.BodyInvalid => 2, // Corpo inválido -> Botão 2 (mesmo lugar onde registra o corpo)
+                    HitEnum.BodyTech => 2, // Corpo inválido -> Botão 2 (mesmo lugar onde registra o corpo)
                     _ => 0
                 };
 
@@ -1112,7 +1112,7 @@ public partial class FrmScore : UserControl, IObserver
                 var isRed = atleta == AthleteWinnerEnum.Red;
 
                 // Corpo (Body) ou Corpo Inválido (BodyInvalid) - mesma imagem
-                if ((golpe == HitEnum.Body || golpe == HitEnum.BodyInvalid))
+                if ((golpe == HitEnum.Body || golpe == HitEnum.BodyTech))
                 {
                     if (isRed)
                         FlashSensorImage(picRedBodyTest, _redBodyGrayImage, _redBodyImage);
@@ -1120,7 +1120,7 @@ public partial class FrmScore : UserControl, IObserver
                         FlashSensorImage(picBlueBodyTest, _blueBodyGrayImage, _blueBodyImage);
                 }
                 // Cabeça (Head) ou Cabeça Inválida (HeadInvalid) - mesma imagem
-                else if ((golpe == HitEnum.Head || golpe == HitEnum.HeadInvalid))
+                else if ((golpe == HitEnum.Head || golpe == HitEnum.HeadTech))
                 {
                     if (isRed)
                         FlashSensorImage(picRedHeadTest, _redHeadGrayImage, _redHeadImage);
