@@ -162,6 +162,11 @@ public partial class FrmScore : UserControl, IObserver
                 b.Background = new SolidColorBrush(Color.FromRgb(0, 70, 200));
     }
 
+    private static T FindVisualChild<T>(DependencyObject parent, string name) where T : FrameworkElement
+    {
+        return FindVisualChildren<T>(parent).FirstOrDefault(x => x.Name == name);
+    }
+
     private static IEnumerable<T> FindVisualChildren<T>(DependencyObject parent) where T : DependencyObject
     {
         for (int i = 0; i < System.Windows.Media.VisualTreeHelper.GetChildrenCount(parent); i++)
