@@ -842,7 +842,7 @@ namespace Application.View
 
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            if (!FrmManager.Fechar)
+            if (!FrmManager.Fechar && !UpdateService.RequestClose)
             {
                 if (MessageBox.Show(CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.Exit,
                                     CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.Confirm,
