@@ -41,20 +41,8 @@ namespace Application.Joysticks
 
         private void Timer_Tick(object sender, EventArgs e)
         {
-            JoystickUpdate[] updates;
-            try
-            {
-                _joystick.Poll();
-                updates = _joystick.GetBufferedData();
-            }
-            catch (Exception)
-            {
-                // Joystick desconectado.
-                _timer.Stop();
-                return;
-            }
-
-            foreach (JoystickUpdate update in updates)
+            _joystick.Poll();
+            foreach (JoystickUpdate update in _joystick.GetBufferedData())
                 Action?.Invoke(this, new ActionEventArgs(_instance, update));
         }
 
