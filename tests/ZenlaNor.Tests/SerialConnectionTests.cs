@@ -35,6 +35,7 @@ public class SerialConnectionTests
             using var fim = new CancellationTokenSource();
             Task dispositivo = Task.Run(() =>
             {
+                Assert.Equal("v", receptor.ReadLine()); // the first handshake goes unanswered
                 Assert.Equal("v", receptor.ReadLine());
                 receptor.WriteLine("v1s10n");
                 while (!fim.IsCancellationRequested)
@@ -50,6 +51,8 @@ public class SerialConnectionTests
             var frames = new Observador();
             conexao.Attach(frames);
 
+            Assert.Equal(-1, conexao.Connect(porta));
+            Assert.False(conexao.IsConnected);
             Assert.Equal(porta, conexao.Connect(porta));
 
             Assert.True(conexao.IsConnected);

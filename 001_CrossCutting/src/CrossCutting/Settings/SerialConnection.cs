@@ -96,10 +96,10 @@ namespace CrossCutting.Settings
                         RtsEnable = false,
                         DtrEnable = false
                     };
+                    _serialPortConnected = false;
                     SerialPort.Open();
                     SerialPort.WriteLine("v");
                     SerialPort.DataReceived += SerialPort_DataReceived;
-                    _serialPortConnected = true;
                     _timer?.Dispose();
                     _timer = new System.Timers.Timer();
                     _timer.Interval = 3000;
