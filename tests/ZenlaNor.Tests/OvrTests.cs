@@ -119,4 +119,29 @@ public class OvrTests : IDisposable
         await servico.DesconectarAsync();
         Assert.Equal(EstadoConexaoOvr.Desconectado, servico.Estado);
     }
+
+    [Fact]
+    public async Task TheServiceReconnectsWhenTheOvrDropsTheConnection()
+    {
+        var ovr = new TcpListener(IPAddress.Loopback, 0);
+        ovr.Start();
+        GlobalRules regras = GlobalRules.GetInstance();
+        (regras.OvrHabilitado, regras.OvrHost, regras.OvrPorta) = (true, "localhost", ((IPEndPoint)ovr.LocalEndpoint).Port);
+        OvrService servico = OvrService.Instancia;
+        try
+        {
+            await servico.ConectarAsync();
+            using (await ovr.AcceptTcpClientAsync()) { } // the OVR drops the link
+
+            Task<TcpClient> segunda = ovr.AcceptTcpClientAsync();
+            Assert.True(segunda.Wait(10000));
+            using TcpClient reconectado = segunda.Result;
+            Esperar(() => servico.Estado == EstadoConexaoOvr.Conectado);
+        }
+        finally
+        {
+            await servico.DesconectarAsync();
+            ovr.Stop();
+        }
+    }
 }

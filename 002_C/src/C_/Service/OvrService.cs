@@ -105,10 +105,12 @@ namespace Service
                     await RetomarEstadoAsync(cliente);
 
                     // Aguarda até desconectar
-                    while (!ct.IsCancellationRequested && Cliente != null)
+                    while (!ct.IsCancellationRequested && Cliente != null && cliente.Conectado)
                     {
                         await Task.Delay(500, ct);
                     }
+                    if (!cliente.Conectado)
+                        throw new System.IO.IOException("Conexão com o OVR encerrada.");
                 }
                 catch (OperationCanceledException) { break; }
                 catch (Exception ex)

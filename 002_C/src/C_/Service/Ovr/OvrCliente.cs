@@ -24,6 +24,7 @@ namespace Service.Ovr
         private TcpClient _tcp;
         private NetworkStream _stream;
         private CancellationTokenSource _leituraCts;
+        private Task _leitura;
         private TaskCompletionSource<string[]> _respostaLC;
 
         public OvrCliente(string host, int porta, string equipamentoId)
@@ -33,13 +34,16 @@ namespace Service.Ovr
             _equipamentoId = equipamentoId;
         }
 
+        /// <summary>Falso depois que a conexão cai ou é encerrada.</summary>
+        public bool Conectado => _leitura is { IsCompleted: false };
+
         public async Task ConectarAsync()
         {
             _tcp = new TcpClient();
             await _tcp.ConnectAsync(_host, _porta);
             _stream = _tcp.GetStream();
             _leituraCts = new CancellationTokenSource();
-            _ = Task.Run(() => LoopLeituraAsync(_leituraCts.Token));
+            _leitura = Task.Run(() => LoopLeituraAsync(_leituraCts.Token));
         }
 
         public Task DesconectarAsync()
