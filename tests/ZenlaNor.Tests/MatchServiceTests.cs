@@ -107,6 +107,26 @@ public class MatchServiceTests
     }
 
     [Fact]
+    public void AJudgesTechniqueOrPunchThatReachesTheGapWinsTheRound()
+    {
+        CurrentMatch partida = NovaPartida(VictoryCriteriaEnum.Rounds, 3, diferenca: 4);
+        GlobalRules.GetInstance().PunchPoints = 4;
+        using var servico = new MatchByRoundsService(partida, false);
+        servico.Run();
+
+        Frame(servico, DeviceEnum.BlueBody, 25);
+        Frame(servico, DeviceEnum.Judge1, 1);
+        Frame(servico, DeviceEnum.Judge2, 1);
+        Assert.Equal((MatchStatusEnum.RestTime, 1), (partida.MatchStatus, partida.BlueRoundsWin));
+
+        servico.Timeout();
+        servico.Run();
+        Frame(servico, DeviceEnum.Judge1, 0);
+        Frame(servico, DeviceEnum.Judge2, 0);
+        Assert.Equal((MatchStatusEnum.Finished, AthleteWinnerEnum.Blue), (partida.MatchStatus, partida.AthleteWinner));
+    }
+
+    [Fact]
     public void RoundsGoToTheOperatorsChoiceOrThePointsOrTheGapAndTwoOfThreeWinTheMatch()
     {
         CurrentMatch partida = NovaPartida(VictoryCriteriaEnum.Rounds, 3, diferenca: 5);

@@ -416,6 +416,7 @@ namespace Service
             AddMatchLog(judge ? LogHistoryEnum.Joystick : LogHistoryEnum.AddScoreboard, HitEnum.BodyTech, winner: AthleteWinnerEnum.Blue);
             if (hasBodyTechPoint)
                 _currentMatch.BlueHits.Add(HitEnum.BodyTech);
+            VerifyEndRound();
             _currentMatch.OnPropertyChanged(PROPERTY_TOTAL_BLUE_POINTS);
         }
         public void AddBluePunchPoint(bool judge = true)
@@ -427,6 +428,7 @@ namespace Service
                 PlayHitBody?.Invoke();
                 _currentMatch.BlueHits.Add(HitEnum.Punch);
             }
+            VerifyEndRound();
             _currentMatch.OnPropertyChanged(PROPERTY_TOTAL_BLUE_POINTS);
         }
         public void RemoveBlueHeadPoint()
