@@ -66,6 +66,25 @@ public class MatchServiceTests
     }
 
     [Fact]
+    public void WithoutSensorsOneJudgeScoresWhenTheRulesAskForOne()
+    {
+        CurrentMatch partida = NovaPartida(VictoryCriteriaEnum.Points, 3);
+        GlobalRules.GetInstance().JudgesCountToConfirm = 1;
+        foreach (SerialConnection conexao in SerialConnection.GetAllInstance())
+        {
+            conexao.SetBodyEnabled(false);
+            conexao.SetHeadEnabled(false);
+        }
+        using var servico = new MatchByPointsService(partida, false);
+        servico.Run();
+
+        Frame(servico, DeviceEnum.Judge1, 1);
+        Frame(servico, DeviceEnum.Judge2, 1);
+        Frame(servico, DeviceEnum.Judge3, 5);
+        Assert.Equal((2, 3), (partida.TotalBluePoints, partida.TotalRedPoints));
+    }
+
+    [Fact]
     public void AGamJeomScoresForTheOpponentAndTheLastOneEndsTheMatch()
     {
         CurrentMatch partida = NovaPartida(VictoryCriteriaEnum.Points, 3);

@@ -1107,6 +1107,8 @@ namespace Service
                     _delayBluePoint = true;
                     _currentMatch.JudgeBlueBody.Add(deviceEnum);
                     AddMatchLog(LogHistoryEnum.Joystick, HitEnum.Body, deviceEnum, athleteWinnerEnum);
+                    if (_currentMatch.JudgeBlueBody.Count >= GlobalRules.GetInstance().JudgesCountToConfirm)
+                        AddBlueBodyPoint(true);
                     Task.Delay(delayTimeJoystick, _cts.Token).ContinueWith(task =>
                     {
                         if (_cts.Token.IsCancellationRequested)
@@ -1150,6 +1152,8 @@ namespace Service
                     _delayRedPoint = true;
                     _currentMatch.JudgeRedBody.Add(deviceEnum);
                     AddMatchLog(LogHistoryEnum.Joystick, HitEnum.Body, deviceEnum, athleteWinnerEnum);
+                    if (_currentMatch.JudgeRedBody.Count >= GlobalRules.GetInstance().JudgesCountToConfirm)
+                        AddRedBodyPoint(true);
                     Task.Delay(delayTimeJoystick, _cts.Token).ContinueWith(task =>
                     {
                         if (_cts.Token.IsCancellationRequested)
@@ -1196,6 +1200,8 @@ namespace Service
                     _delayBluePoint = true;
                     _currentMatch.JudgeBlueHead.Add(deviceEnum);
                     AddMatchLog(LogHistoryEnum.Joystick, HitEnum.Head, deviceEnum, athleteWinnerEnum);
+                    if (_currentMatch.JudgeBlueHead.Count >= GlobalRules.GetInstance().JudgesCountToConfirm)
+                        AddBlueHeadPoint(true);
                     Task.Delay(delayTimeJoystick, _cts.Token).ContinueWith(task =>
                     {
                         if (_cts.Token.IsCancellationRequested)
@@ -1239,6 +1245,8 @@ namespace Service
                     _delayRedPoint = true;
                     _currentMatch.JudgeRedHead.Add(deviceEnum);
                     AddMatchLog(LogHistoryEnum.Joystick, HitEnum.Head, deviceEnum, athleteWinnerEnum);
+                    if (_currentMatch.JudgeRedHead.Count >= GlobalRules.GetInstance().JudgesCountToConfirm)
+                        AddRedHeadPoint(true);
                     Task.Delay(delayTimeJoystick, _cts.Token).ContinueWith(task =>
                     {
                         if (_cts.Token.IsCancellationRequested)
