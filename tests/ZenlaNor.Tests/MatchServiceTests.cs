@@ -112,6 +112,8 @@ public class MatchServiceTests
 
         FimDoRound(servico);
         Assert.Equal((MatchStatusEnum.RestTime, true), (partida.MatchStatus, partida.IsGoldenRound));
+        servico.RunOrPause(); // the rest's clock is not paused
+        Assert.Equal(MatchStatusEnum.RestTime, partida.MatchStatus);
         servico.Timeout();
         servico.Run();
         Assert.Equal((MatchStatusEnum.Running, 2), (partida.MatchStatus, partida.CurrentRound));

@@ -286,7 +286,7 @@ namespace Service
         }
         public void RunOrPause()
         {
-            if (!_currentMatch.IsNotInitialized && !_currentMatch.IsFinished)
+            if (!_currentMatch.IsNotInitialized && !_currentMatch.IsFinished && !_currentMatch.IsRestTime)
             {
                 if (_currentMatch.IsPaused)
                 {
