@@ -121,6 +121,34 @@ public class OvrTests : IDisposable
     }
 
     [Fact]
+    public async Task AJudgesPointGoesToTheOvrOnceTheJudgesConfirmIt()
+    {
+        GlobalRules regras = GlobalRules.GetInstance();
+        (regras.OvrHabilitado, regras.OvrHost, regras.OvrPorta, regras.OvrEquipamentoId) = (true, "localhost", _servidor.Porta, "EQ9");
+        (regras.PunchPoints, regras.JudgesCountToConfirm) = (1, 2);
+        OvrService servico = OvrService.Instancia;
+        var partida = new CurrentMatch(new MatchConfiguration { RoundTime = new DateTime().AddMinutes(1).AddSeconds(30), Rounds = 3, MaxGamJeom = 5, DifferentialScore = 12 });
+        servico.SetCurrentMatch(partida);
+        await servico.ConectarAsync();
+        Esperar(() => servico.Estado == EstadoConexaoOvr.Conectado);
+        try
+        {
+            using var partidaServico = new MatchByPointsService(partida, false);
+            partidaServico.Run();
+            partidaServico.Update(new FrameRecept { Device = DeviceEnum.Judge1, Value = 0 });
+            partidaServico.Update(new FrameRecept { Device = DeviceEnum.Judge2, Value = 0 });
+            partidaServico.RunOrPause();
+
+            Esperar(() => _recebidas.Contains("PE|EQ9|1"));
+            Assert.Equal(new[] { "PT|EQ9|1|B|1|F|1|0|1:30" }, _recebidas.Where(m => m.StartsWith("PT")));
+        }
+        finally
+        {
+            await servico.DesconectarAsync();
+        }
+    }
+
+    [Fact]
     public async Task TheServiceReconnectsWhenTheOvrDropsTheConnection()
     {
         var ovr = new TcpListener(IPAddress.Loopback, 0);

@@ -194,7 +194,8 @@ namespace Service
                     or LogHistoryEnum.Joystick
                     or LogHistoryEnum.AddScoreboard:
                     {
-                        if (log.Hit == null || log.Athlete == null) return;
+                        // Com Device, é o toque de um juiz ainda não confirmado (ou um hit sem pontos)
+                        if (log.Hit == null || log.Athlete == null || log.Device != null) return;
 
                         if (log.Hit == HitEnum.GamJeom)
                         {
