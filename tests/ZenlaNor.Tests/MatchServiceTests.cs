@@ -85,6 +85,19 @@ public class MatchServiceTests
     }
 
     [Fact]
+    public void TheScoreboardAddsTheOperatorsPointsToItsPausedCopy()
+    {
+        CurrentMatch copia = NovaPartida(VictoryCriteriaEnum.Points, 3);
+        copia.MatchStatus = MatchStatusEnum.Paused;
+        using var servico = new MatchByPointsService(copia, true);
+
+        servico.AddBlueHeadPoint(false);
+        servico.AddRedBodyTechPoint(false);
+
+        Assert.Equal((3, 2), (copia.TotalBluePoints, copia.TotalRedPoints));
+    }
+
+    [Fact]
     public void AGamJeomScoresForTheOpponentAndTheLastOneEndsTheMatch()
     {
         CurrentMatch partida = NovaPartida(VictoryCriteriaEnum.Points, 3);

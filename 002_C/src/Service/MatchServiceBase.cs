@@ -624,7 +624,7 @@ namespace Service
 
         private bool AddBluePoint(int point)
         {
-            if (!_currentMatch.IsRunning) return false;
+            if (!_currentMatch.IsRunning && !_isScoreboard) return false;
             _currentMatch.BluePoints += point;
             _currentMatch.OnPropertyChanged(PROPERTY_TOTAL_BLUE_POINTS);
             return true;
@@ -639,7 +639,7 @@ namespace Service
 
         private bool AddRedPoint(int point)
         {
-            if (!_currentMatch.IsRunning) return false;
+            if (!_currentMatch.IsRunning && !_isScoreboard) return false;
             _currentMatch.RedPoints += point;
             _currentMatch.OnPropertyChanged(PROPERTY_TOTAL_RED_POINTS);
             return true;
