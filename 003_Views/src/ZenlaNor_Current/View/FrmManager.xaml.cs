@@ -286,7 +286,7 @@ namespace Application.View
             }
             else
             {
-                using MemoryStream ms = new MemoryStream(globalRules.Logo, 0, globalRules.Logo.Length);
+                MemoryStream ms = new MemoryStream(globalRules.Logo, 0, globalRules.Logo.Length); // GDI+ lê o stream enquanto a imagem viver
                 instance.Logo = System.Drawing.Image.FromStream(ms, true);
             }
 
