@@ -472,9 +472,11 @@ namespace Application.Views
                     context.SaveChanges();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Continuar mesmo se falhar ao salvar no banco
+                // As regras seguem valendo nesta sessão, mas não foram gravadas no banco
+                MessageBox.Show(ex.Message, "", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
 
             MessageBox.Show(CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsSettings.SaveSuccessfully, "", MessageBoxButton.OK, MessageBoxImage.Information);
