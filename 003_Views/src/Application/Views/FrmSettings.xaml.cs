@@ -752,12 +752,12 @@ namespace Application.Views
 
         private void BttnSalvarJoystick_Click(object sender, RoutedEventArgs e)
         {
-            SalvarJoystick();
-            MessageBox.Show(CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsSettings.SaveSuccessfully, "", MessageBoxButton.OK, MessageBoxImage.Information);
+            if (SalvarJoystick())
+                MessageBox.Show(CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsSettings.SaveSuccessfully, "", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
-        /// <summary>Persiste o estado atual (valor/offset são mutados direto no objeto).</summary>
-        private void SalvarJoystick()
+        /// <summary>Persiste o estado atual (valor/offset são mutados direto no objeto). Falso, com o erro mostrado, se não gravou.</summary>
+        private bool SalvarJoystick()
         {
             try
             {
@@ -773,10 +773,12 @@ namespace Application.Views
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Ignora erro ao salvar no banco.
+                MessageBox.Show(ex.Message, "", MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
             }
+            return true;
         }
 
         /// <summary>Para as engines da página de captura ao fechar a janela de settings.</summary>
