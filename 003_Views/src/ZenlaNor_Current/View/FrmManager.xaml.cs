@@ -557,7 +557,7 @@ namespace Application.View
                 {
                     this.AcionarPontoOperador(AthleteWinnerEnum.Red, HitEnum.Body);
                 }
-                else if (e.Key == Key.R)
+                else if (e.Key == Key.R && Keyboard.Modifiers != ModifierKeys.Control)
                 {
                     this.AcionarPontoOperador(AthleteWinnerEnum.Red, HitEnum.Head);
                 }
