@@ -955,6 +955,11 @@ namespace Application.View
                 this.picBlueBody.Source = this._blueBodyImage;
                 UpdateBatteryIndicator(this.lblBlueBodyBattery, this.iconBlueBodyBattery, _blueBodyBattery);
             }
+            else
+            {
+                this.picBlueBody.Source = ConvertToGrayscale(this._blueBodyImage);
+                UpdateBatteryIndicator(this.lblBlueBodyBattery, this.iconBlueBodyBattery, -1);
+            }
 
             if (SerialConnection.GetInstance(0).RedBodyIsConnected || SerialConnection.GetInstance(1).RedBodyIsConnected ||
                 SerialConnection.GetInstance(2).RedBodyIsConnected || SerialConnection.GetInstance(3).RedBodyIsConnected ||
@@ -962,6 +967,11 @@ namespace Application.View
             {
                 this.picRedBody.Source = this._redBodyImage;
                 UpdateBatteryIndicator(this.lblRedBodyBattery, this.iconRedBodyBattery, _redBodyBattery);
+            }
+            else
+            {
+                this.picRedBody.Source = ConvertToGrayscale(this._redBodyImage);
+                UpdateBatteryIndicator(this.lblRedBodyBattery, this.iconRedBodyBattery, -1);
             }
 
             if (SerialConnection.GetInstance(0).BlueHeadIsConnected || SerialConnection.GetInstance(1).BlueHeadIsConnected ||
@@ -971,6 +981,11 @@ namespace Application.View
                 this.picBlueHead.Source = this._blueHeadImage;
                 UpdateBatteryIndicator(this.lblBlueHeadBattery, this.iconBlueHeadBattery, _blueHeadBattery);
             }
+            else
+            {
+                this.picBlueHead.Source = ConvertToGrayscale(this._blueHeadImage);
+                UpdateBatteryIndicator(this.lblBlueHeadBattery, this.iconBlueHeadBattery, -1);
+            }
 
             if (SerialConnection.GetInstance(0).RedHeadIsConnected || SerialConnection.GetInstance(1).RedHeadIsConnected ||
                 SerialConnection.GetInstance(2).RedHeadIsConnected || SerialConnection.GetInstance(3).RedHeadIsConnected ||
@@ -978,6 +993,11 @@ namespace Application.View
             {
                 this.picRedHead.Source = this._redHeadImage;
                 UpdateBatteryIndicator(this.lblRedHeadBattery, this.iconRedHeadBattery, _redHeadBattery);
+            }
+            else
+            {
+                this.picRedHead.Source = ConvertToGrayscale(this._redHeadImage);
+                UpdateBatteryIndicator(this.lblRedHeadBattery, this.iconRedHeadBattery, -1);
             }
         }
 
