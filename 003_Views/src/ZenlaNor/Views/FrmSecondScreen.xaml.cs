@@ -44,15 +44,16 @@ namespace Application.View
                     // Detect primary screen based on where the main window is located
                     var mainWindow = System.Windows.Application.Current.MainWindow;
                     System.Windows.Forms.Screen primaryScreen = null;
+                    // Screen usa píxeles del dispositivo; Left/Top/Width/Height de WPF, unidades independientes
+                    var dispositivo = PresentationSource.FromVisual(this).CompositionTarget;
 
                     if (mainWindow != null)
                     {
-                        double mainLeft = mainWindow.Left;
-                        double mainTop = mainWindow.Top;
+                        Point main = dispositivo.TransformToDevice.Transform(new Point(mainWindow.Left, mainWindow.Top));
 
                         // Find the screen that contains the main window's position
                         primaryScreen = screens.FirstOrDefault(s =>
-                            s.WorkingArea.Contains((int)mainLeft, (int)mainTop));
+                            s.WorkingArea.Contains((int)main.X, (int)main.Y));
                     }
 
                     // Fallback to system primary if detection fails
@@ -68,10 +69,12 @@ namespace Application.View
                     this.WindowState = WindowState.Normal; // Temporalmente en Normal
                     this.WindowStartupLocation = WindowStartupLocation.Manual;
 
-                    this.Left = secondaryScreen.Bounds.Left;
-                    this.Top = secondaryScreen.Bounds.Top;
-                    this.Width = secondaryScreen.Bounds.Width;
-                    this.Height = secondaryScreen.Bounds.Height;
+                    Point topLeft = dispositivo.TransformFromDevice.Transform(new Point(secondaryScreen.Bounds.Left, secondaryScreen.Bounds.Top));
+                    Point size = dispositivo.TransformFromDevice.Transform(new Point(secondaryScreen.Bounds.Width, secondaryScreen.Bounds.Height));
+                    this.Left = topLeft.X;
+                    this.Top = topLeft.Y;
+                    this.Width = size.X;
+                    this.Height = size.Y;
 
                     // Maximizar después de establecer la posición
                     this.WindowState = WindowState.Maximized;
