@@ -5,7 +5,7 @@ namespace CrossCutting.Settings
 {
     public class Language
     {
-        private static Language _globalRules;
+        private static Language _instance;
         private LanguageEnum language;
         public ILabelsFinishRound GetLabelsFinishRound
         {
@@ -84,12 +84,12 @@ namespace CrossCutting.Settings
 
         public static Language GetInstance(LanguageEnum language)
         {
-            if (_globalRules == null)
+            if (_instance == null)
             {
-                _globalRules = new Language(language);
+                _instance = new Language(language);
             }
-            _globalRules.SetLanguage(language);
-            return _globalRules;
+            _instance.SetLanguage(language);
+            return _instance;
         }
     }
 }
