@@ -1,12 +1,10 @@
 using CrossCutting.Patterns.ObserverPattern;
 using System;
 using System.Collections.Generic;
-using System.Data.Common;
 using System.IO.Ports;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Timers;
-using static System.Net.Mime.MediaTypeNames;
 
 namespace CrossCutting.Settings
 {
