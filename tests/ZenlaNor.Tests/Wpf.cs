@@ -1,4 +1,4 @@
-// Test helper, not WPF: the few WPF members that the 002_C sources call, declared here so that the test project
+// Test helper, not WPF: the few WPF members that the Service sources call, declared here so that the test project
 // compiles those sources on Linux, where PresentationFramework is missing. There is no application
 // (Application.Current is null), BeginInvoke runs the delegate at once on the caller's thread, no one answers a
 // MessageBox, and a DispatcherTimer never ticks by itself: a test ends a round with RunOrPause() then Timeout(),
