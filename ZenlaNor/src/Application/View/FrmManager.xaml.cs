@@ -600,7 +600,7 @@ namespace Application.View
                 OvrService.Instancia.SetCurrentMatch(answer.CurrentMatch);
                 if (this._secondScreen is not null)
                 {
-                    this._secondScreen.SetCurrentMatch(answer.CurrentMatch);
+                    this._secondScreen.SetCurrentMatch(answer.CurrentMatch, this._matchService);
                 }
 
                 _currentMatch.OnPropertyChanged("Status");

@@ -95,10 +95,10 @@ namespace Application.View
             }
         }
 
-        public void SetCurrentMatch(CM currentMatch)
+        public void SetCurrentMatch(CM currentMatch, MatchServiceBase matchService)
         {
             if (_formScore != null) { _formScore.SetCurrentMatch(currentMatch); }
-            _matchService.SetCurrentMatch(currentMatch);
+            _matchService = matchService;
             _currentMatch = currentMatch;
         }
 
