@@ -524,8 +524,8 @@ namespace Application.Views
         private void BttnGerarOvrId_Click(object sender, RoutedEventArgs e)
         {
             string raw = Environment.MachineName + Environment.UserName;
-            using MD5 md5 = MD5.Create();
-            byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(raw));
+            using SHA256 sha256 = SHA256.Create();
+            byte[] hash = sha256.ComputeHash(Encoding.UTF8.GetBytes(raw));
             txtOvrEquipamentoId.Text = Convert.ToHexString(hash)[..16];
         }
 
