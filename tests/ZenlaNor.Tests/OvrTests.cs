@@ -139,7 +139,7 @@ public class OvrTests : IDisposable
             partidaServico.Update(new FrameRecept { Device = DeviceEnum.Judge2, Value = 0 });
             partidaServico.RunOrPause();
 
-            Esperar(() => _recebidas.Contains("PE|EQ9|1"));
+            Esperar(() => _recebidas.SkipWhile(m => !m.StartsWith("PT")).Contains("PE|EQ9|1"));
             Assert.Equal(new[] { "PT|EQ9|1|B|1|F|1|0|1:30" }, _recebidas.Where(m => m.StartsWith("PT")));
         }
         finally
